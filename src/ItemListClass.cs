@@ -1,4 +1,4 @@
-using LitJSON;
+using LitJson;
 using Microsoft.Win32;
 using Microsoft.Web.WebView2.Core;
 using Microsoft.Web.WebView2.WinForms;
