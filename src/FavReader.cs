@@ -1718,8 +1718,8 @@ namespace iCBM3
 				{
 				case "0":     sorter = 1; break; // TEXT
 				case "2":     sorter = 4; break; // URL
-				case "4":     sorter = 2; break; // visited
-				case "5":     sorter = 3; break; // created
+				case "4":     sorter = 3; break; // visited
+				case "5":     sorter = 5; break; // created
 				}
 				if(sorter > 0 && ifl.ReadInteger("HotListWindow", "SortAsc") != 1) {
 					sorter *= -1;

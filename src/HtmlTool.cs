@@ -20,7 +20,7 @@ namespace iCBM3
 		private static Regex rex_rmlb	= new Regex(@"\r|\n|\t");
 		private static Regex rex_rmlb_plain		= new Regex(@"(\r\n){3,}");
 		private static Regex rex_rmlb_html		= new Regex(@"(\<br[^>]*?\>\s*){3,}", RegexOptions.IgnoreCase);
-		private static Regex rex_pack_html		= new Regex(@"(?<=\>)(\s+)(?=\<*)");
+		private static Regex rex_pack_html		= new Regex(@"(?<=\>)(\s+)(?=\<)");
 		private static Regex rex_escape_sqdn	= new Regex(@"[\[\]\|]");
 		private static Regex rex_ctrl_code		= new Regex(@"\p{Cc}");
 		private static Regex rex_tmp		= new Regex(@"\{\{(([$\[].+?[$\]])\?\?)?(.+?)\}\}");
@@ -482,7 +482,7 @@ namespace iCBM3
 							// whole up to their closing tag, so their contents never reach the
 							// output.
 							if ( b <= length && String.Compare(fragm.Substring(q, b-q), pre, true) == 0 ) {
-								brace = ( pre == "!--" ) ? "---": "/"+pre;
+								brace = ( pre == "!--" ) ? "--": "/"+pre;
 								brace += ">";
 								end_idx = fragm.IndexOf(brace, b);
 								if ( end_idx > b ) {

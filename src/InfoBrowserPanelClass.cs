@@ -281,7 +281,7 @@ public class InfoBrowserPanelClass : UserControl
 					case BrowserCommand.GoHome: UpdateInfo (); break;
 					// While busy, the toolbar is reset here instead of waiting for
 					// OnNavigationCompleted, which skips ConnectionAborted results.
-					case BrowserCommand.Refresh: if (browser_busy) { browser.Stop (); UpdateToolbarButton (false); } else { browser.Refresh (); } break;
+					case BrowserCommand.Refresh: if (browser_busy) { browser.Stop (); UpdateToolbarButton (false); } else { browser.Reload (); } break;
 					case BrowserCommand.Navigate: Navigate (); break;
 					case BrowserCommand.CopyText: Clipboard.SetDataObject (await GetSelectedTextAsync ()); break;
 					case BrowserCommand.CopyActiveElementUrl: Clipboard.SetDataObject (await GetActiveElementUriAsync ()); break;

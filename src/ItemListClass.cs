@@ -791,7 +791,7 @@ namespace iCBM3
 				// selected, rows 2 to 5 are sorted (count 4).
 				if (this.SelectedItems.Count>0 
 				&& (keys[0] || keys[2]) ) {
-					int minIndex	= this.SelectedItems.Count;
+					int minIndex	= int.MaxValue;
 					int maxIndex	= -1;
 					foreach (ListViewItem item in this.SelectedItems) {
 						if (item.Index < minIndex)

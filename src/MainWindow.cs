@@ -1004,7 +1004,7 @@ namespace iCBM3
                     if (theNodes != null) {
                         var stat1 = await FavWriter.SaveFav(theNodes);
                         var stat2 = await LoadCheckFav(theNodes);
-                        DispBookmarkStat(CommandType.SynchroAll, stat2.Item1, stat1.Item2 + stat2.Item2, stat2.Item3, stat1.Item1, stat1.Item2, 0);
+                        DispBookmarkStat(CommandType.SynchroAll, stat2.Item1, stat2.Item2, stat1.Item2 + stat2.Item3, stat1.Item1, stat1.Item3, 0);
                     }
                     break;
                 case CommandType.Start:
