@@ -1059,7 +1059,7 @@ namespace iCBM3
             try {
                 string ipath = PrefTool.GetImagePath(skin_path);
                 if (File.Exists(ipath)) {
-                    skin_image = Image.FromFile(ipath);
+                    skin_image = Image.FromFile(ipath.Replace('\\', Path.DirectorySeparatorChar));
                     if (skin_image != null) {
                         skin_layout = (skin_tiled)?ImageLayout.Tile:ImageLayout.Stretch;
                     }

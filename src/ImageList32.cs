@@ -51,7 +51,7 @@ namespace iCBM3
 			// A missing file yields a blank 1x1 bitmap rather than null, so callers can draw it as
 			// is.
 			if (File.Exists(iPath) == false) return new Bitmap(1, 1);
-			return Image.FromFile(iPath);
+			return Image.FromFile(iPath.Replace('\\', Path.DirectorySeparatorChar));
 		}
 
 		public static Image LoadImageOrIcon(string inName) {
@@ -66,7 +66,7 @@ namespace iCBM3
 					string iPath = PrefTool.GetImagePath(isIcon ? string.Format("favicons\\{0}", inName) : inName);
 					if (File.Exists(iPath)) {
 						if (isIcon) rc = new Icon(iPath, 16, 16).ToBitmap();
-						else rc = Image.FromFile(iPath);
+						else rc = Image.FromFile(iPath.Replace('\\', Path.DirectorySeparatorChar));
 					}
 				} else {
 					try {
@@ -88,7 +88,7 @@ namespace iCBM3
 			// count of 0 for that kind.
 			string[] pathes = Directory.GetFiles(PrefTool.GetImagePath("items"), string.Format("{0}_*.*", inPattern));
 			foreach (string iPath in pathes) {
-				iconList.Images.Add(Image.FromFile(iPath));
+				iconList.Images.Add(Image.FromFile(iPath.Replace('\\', Path.DirectorySeparatorChar)));
 			}
 			range[index, 1] = iconList.Images.Count - range[index, 0];
 		}
