@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Windows.Forms;
+using System.Xml;
+using Xunit;
+
+namespace iCBM3.Tests
+	{
+	// The start from the shipped default files: settings, appearance, menus and MainWindow's resources.
+	public class DefaultsTests
+		{
+		// A fresh user folder and the start-up that Program.Main runs.
+		static void StartFresh()
+			{
+			Constants.Setup();
+			PrefTool.path_dir_user = Path.Combine(Path.GetTempPath(), "icbm3-defaults-" + Guid.NewGuid().ToString("N"));
+			Assert.True(PrefTool.Setup());
+			}
+
+		static ImageList LoadIconList()
+			{
+			ImageList list = new ImageList();
+			list.ImageStream = (ImageListStreamer)new ComponentResourceManager(typeof(MainWindow)).GetObject("IconList.ImageStream");
+			return list;
+			}
+
+		[Fact]
+		public void StartsFromDefaultsAndReadsSavedSettingsBack()
+			{
+			StartFresh();
+			Assert.NotNull(PrefTool.Scrap);
+			Assert.NotNull(PrefTool.Trash);
+			Assert.True(File.Exists(PrefTool.GetUserPath("scrap.OPML")));
+			foreach (string key in new string[] { "chrome", "edge", "brave", "opera25", "vivaldi", "sleipnir3", "firefox_json" })
+				Assert.True(File.Exists(PrefTool.GetDefinedPath("export_template_" + key)), key);
+			PrefTool.search_width = 321;
+			PrefTool.Save();
+			PrefTool.search_width = 0;
+			Assert.True(PrefTool.Setup());
+			Assert.Equal(321, PrefTool.search_width);
+			}
+
+		[Fact]
+		public void AppearanceIsWrittenForTheUserAndReadBack()
+			{
+			StartFresh();
+			AppearanceTool.Setup();
+			Assert.Equal("Azuki_XML", AppearanceTool.source_editor_set.type);
+			Assert.Contains(AppearanceTool.info_editor_sets, s => s.type == "Azuki_XML");
+			AppearanceTool.toolbar_btns_layout = "設定";
+			AppearanceTool.Save(PrefTool.GetUserPath("Appearance.XML"));
+			AppearanceTool.Setup();
+			Assert.Equal("設定", AppearanceTool.toolbar_btns_layout);
+			}
+
+		[Fact]
+		public void MainWindowResourcesHoldOneImagePerIconType()
+			{
+			Assert.Equal(Enum.GetValues(typeof(IconType)).Length, LoadIconList().Images.Count);
+			Assert.NotNull(new ComponentResourceManager(typeof(MainWindow)).GetObject("$this.Icon"));
+			}
+
+		[Fact]
+		public void DefaultMenusNameKnownCommandsAndSearchEngines()
+			{
+			StartFresh();
+			ImageList32.Setup(LoadIconList());
+			EventHandler handler = (sender, e) => { };
+			foreach (string name in new string[] { "Menu_FolderTree.XML", "Menu_ItemList.XML", "Menu_TagCloud.XML", "Menu_Search.XML" })
+				{
+				// MenuTool.Load drops an unknown command without a word.
+				XmlDocument doc = new XmlDocument();
+				doc.Load(PrefTool.GetUserPath(name));
+				foreach (XmlElement e in doc.SelectNodes("//menuItem[@command]"))
+					Assert.True(Enum.IsDefined(typeof(CommandType), e.GetAttribute("command")), name + ": " + e.GetAttribute("command"));
+				ContextMenuStrip menu = new ContextMenuStrip();
+				MenuTool.Load(name, menu, handler);
+				Assert.NotEmpty(menu.Items);
+				}
+			SearchTool.engines = new List<SearchEngine>();
+			MenuTool.Load("Menu_Search.XML", new ToolStripMenuItem().DropDownItems, handler, SearchTool.engines);
+			Assert.True(SearchTool.engines.Count >= 2);
+			Assert.All(SearchTool.engines, e => Assert.Contains("%s", e.url));
+			}
+		}
+	}
