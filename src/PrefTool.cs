@@ -547,7 +547,11 @@ namespace iCBM3
 											break;
 										case BookmarkType.Trash :
 											// A second Trash entry is also changed to Scrap, so at
-											// most one trash node exists.
+											// most one trash node exists. The first one's file is
+											// created from scrap.OPML too, as a missing file would
+											// leave the trash inactive and out of the tree.
+											if (Trash == null && !bf.Exists)
+												File.Copy(GetDefaultPath("scrap.OPML"), bf.FullPath);
 											if (Trash == null)
 												Trash = bf.node;
 											else

@@ -33,6 +33,7 @@ namespace iCBM3.Tests
 			Assert.NotNull(PrefTool.Scrap);
 			Assert.NotNull(PrefTool.Trash);
 			Assert.True(File.Exists(PrefTool.GetUserPath("scrap.OPML")));
+			Assert.True(File.Exists(PrefTool.GetUserPath("trash.OPML")));
 			foreach (string key in new string[] { "chrome", "edge", "brave", "opera25", "vivaldi", "sleipnir3", "firefox_json" })
 				Assert.True(File.Exists(PrefTool.GetDefinedPath("export_template_" + key)), key);
 			PrefTool.search_width = 321;
