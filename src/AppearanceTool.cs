@@ -69,6 +69,11 @@ namespace iCBM3
         public static Color             list_bg2;
         public static Color             list_drg;
         public static bool              list_grid;
+        // Drag image of the list: rows within draw_image_height of the cursor, clipped like the tree's 256x256 image
+        public static int               draw_image_height = 128;
+        public static int               drag_image_width = 256;
+        public static int               drag_image_height = 256;
+        public static int               item_margin_y = 2;
         //==========================================================
         // TagCloud
         //==========================================================

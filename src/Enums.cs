@@ -1,8 +1,8 @@
 using System;
 
 namespace iCBM3;
-public enum FavResult { Busy, Success, Error }
-public enum FavStatus { Read, Unread, New, Recent, Reset, Visit, Move, Copy, Remove }
+public enum FavResult { Busy, Success, Error, None }
+public enum FavStatus { Read, Unread, New, Recent, Reset, Visit, Move, Copy, Remove, None = Read }
 [Flags]
 public enum PostAction : byte { None = 0, UpdateTagCloud = 1, RestartNews = 2, RestartTimer = 4, StartCheck = 8, ResetItem = 16 }
 
@@ -36,6 +36,7 @@ public enum FavType
 	Seperator = 15,
 	Unknown = 16,
 	OPML = 17,
+	System = 18,
 }
 
 public enum BookmarkType
@@ -61,6 +62,8 @@ public enum BookmarkType
 	Chrome = 18,
 	Unknown = 19,
 }
+
+public enum NCT_STATUS { OTHER, UNDEFINED, NEXT }
 
 public enum DropType { feed, link, extract, application, launch, search }
 

@@ -85,7 +85,7 @@ namespace iCBM3
 			foreach(BookmarkFile bInfo in PrefTool.bookmarks)
 			{
 				if(bInfo.Active) {
-					if((exists = bInfo.Exists) || bInfo.type == BookmarkType.Opera25){ // opera25 doesn't support watcher
+					if((exists = bInfo.Exists) || bInfo.type == BookmarkType.Opera25B){ // opera25 doesn't support watcher
 						path = bInfo.FullPath;
 						// A missing file still gets a node so it shows in the tree, but its added
 						// date is only filled when the file exists and the field holds fewer than

@@ -378,7 +378,7 @@ namespace iCBM3
 							}
 							else if ( command.StartsWith("//") ) {
 								Regex rex_search;
-								if ( (rex_search = RegexTool.CreateRegex(m.Groups["検索"].Captures[indexER].Value.Replace(@"\/","/"))) != null ) {
+								if ( (rex_search = RegexTool.CreateRegex(m.Groups["検索"].Captures[indexER].Value.Replace(@"\/","/"), 0)) != null ) {
 									string rep = m.Groups["置換"].Captures[indexER].Value.Replace(@"\/","/");
 									RegexTool.ParseReplaceText(ref rep, out bool isWildChar, out bool isCaseSens);
 									text = RegexTool.Replace(text, rex_search, rep, isWildChar, isCaseSens);

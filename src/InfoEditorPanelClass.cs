@@ -103,7 +103,7 @@ namespace iCBM3
 			items.Add(SwitchButton  = ToolStripTool.NewToolBarButton("ブラウザへ", IconType.Browser, EditorCommand.Switch,  click));
 			items.Add(FixButton     = ToolStripTool.NewToolBarButton("パネルを固定", IconType.Pin,      EditorCommand.Fix,     click));
 			items.Add(MenuTool.NewSeperator());
-			items.Add(EditorSetButton = ToolStripTool.NewToolBarDropDownButton("ダミー", "エディタセットを変更"));
+			items.Add(EditorSetButton = ToolStripTool.NewToolBarDropDownButton("ダミー", "エディタセットを変更", null));
 			EditorSetButton.Padding = new Padding(5, 0, 5, 0);
 			SetupEditorSetMenu();
 			items.Add(MenuTool.NewSeperator());
@@ -119,7 +119,7 @@ namespace iCBM3
 			MacroButton.Tag = EditorCommand.Macro;
 			MacroButton.DropDownOpening += new EventHandler(OnMacroMenuOpening);
 			items.Add(MenuTool.NewSeperator());
-			items.Add(SearchBox = ToolStripTool.NewToolBarComboBox("キーワード検索"));
+			items.Add(SearchBox = ToolStripTool.NewToolBarComboBox("キーワード検索", null));
 			SearchBox.MaxWidth = PrefTool.editor_search_width;
 			SearchBox.SelectedIndexChangedEx += new EventHandler(OnSearchBoxSelectedIndexChanged);
 			SearchBox.KeyPressEx += new KeyPressEventHandler(OnSearchBoxKeyPress);
@@ -910,7 +910,7 @@ namespace iCBM3
 			{
 				azc.Text = content;
 			}
-			azc.IsReadOnly = (input != EditorInputs.editable);
+			azc.IsReadOnly = (input != EditorInputs.Config);
 			azc.ClearHistory();
 			UpdateContorols();
 		}

@@ -1200,7 +1200,7 @@ namespace iCBM3
 					if (fromTrash)
 						 Database.SetStatus( dst.ToArray(), FavStatus.Reset );
 					else {
-						Database.SetStatus( dst.ToArray(), effect==DragDropEffects.Copy ? FavStatus.AddNew : FavStatus.Move );
+						Database.SetStatus( dst.ToArray(), effect==DragDropEffects.Copy ? FavStatus.Copy : FavStatus.Move );
 					}
 
 					// The insert position is computed after the sources were removed, so IndexOf

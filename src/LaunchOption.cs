@@ -98,7 +98,7 @@ namespace iCBM3
 			{
 				FavNode aNode = FavTool.Copy(inNode);
 				aNode.url = url;
-				url = HtmlTool.CreateHtml(PrefTool.launch_send_formats[index - 1], aNode);
+				url = HtmlTool.CreateHtml(PrefTool.launch_formats[index - 1].template, aNode);
 			}
 
 			if (url.Length == 0)

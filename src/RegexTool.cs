@@ -25,6 +25,14 @@ namespace iCBM3 {
     /// </summary>
     public static string prev_options;
 
+    /// <summary>
+    /// Values for the bmode argument of CreateRegex.
+    /// </summary>
+    public static class Switch {
+      public const int Forward = 1;
+      public const int Backward = 2;
+    }
+
     public static Regex AutoOptionRegex(string inText) {
       string text = inText;
       if (!rex_sopt.IsMatch(text)) {

@@ -37,7 +37,7 @@ namespace iCBM3
 		}
 		
 		public static ToolStripDropDownButton NewToolBarDropDownButton(
-			string inText, string inTip, object inIcon, ToolStripItem[] inItems)
+			string inText, string inTip, object inIcon, params ToolStripItem[] inItems)
 		{
 			ToolStripDropDownButton button = new ToolStripDropDownButton();
 			CommonSetupToolBarItem(button, inText, inTip, inIcon);
