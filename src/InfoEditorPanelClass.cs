@@ -900,7 +900,7 @@ namespace iCBM3
 
 		/// <summary>
 		/// Shows caller-supplied text with no node bound, so Save does nothing and the Save command
-		/// goes through SaveEditorPanel. The text is read-only unless the input is editable.
+		/// goes through SaveEditorPanel. The text is read-only unless the input is Config.
 		/// </summary>
 		public void Display(EditorInputs input, string content)
 		{
