@@ -8,12 +8,9 @@ namespace iCBM3 {
 
   public class ListViewToolTipHelper {
 
-    private Control mControl;
-
     public ListViewToolTipHelper(Control inControl) {
-      mControl = inControl;
-      if (mControl is ListView) ((ListView)mControl).ShowItemToolTips = false;
-      if (mControl is TreeView) ((TreeView)mControl).ShowNodeToolTips = false;
+      if (inControl is ListView) ((ListView)inControl).ShowItemToolTips = false;
+      if (inControl is TreeView) ((TreeView)inControl).ShowNodeToolTips = false;
     }
 
   }
