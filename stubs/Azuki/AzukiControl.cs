@@ -44,8 +44,8 @@ namespace Sgry.Azuki.WinForms {
 		// Set while this control changes the box, so the box's events aren't taken as user edits.
 		bool syncing;
 		bool recolourPending;
-		// What is painted over each character.
-		Style[] overlays = new Style[0];
+		// The style each character should have; the box's colours are given to the visible part.
+		Style[] styles = new Style[0];
 		// The part of the box invalidated since its last paint, where the overlays go again.
 		Region invalid;
 
@@ -310,8 +310,7 @@ namespace Sgry.Azuki.WinForms {
 			return s;
 		}
 
-		// Gives each run of characters whose colour changed that colour, puts the document's
-		// selection back and has the overlays painted again.
+		// Works out every character's style and has the box painted again.
 		void Recolour() {
 			recolourPending = false;
 			string text = document.Text;
@@ -319,24 +318,41 @@ namespace Sgry.Azuki.WinForms {
 			if (highlighter != null) highlighter.Highlight(text, classes);
 			if (BackColor != scheme.BackColor) BackColor = scheme.BackColor;
 			if (ForeColor != scheme.ForeColor) ForeColor = scheme.ForeColor;
-			var styles = new Style[text.Length];
+			styles = new Style[text.Length];
 			for (int i = 0; i < text.Length; i++) styles[i] = StyleOf(classes[i], document.MarksAt(i));
+			Invalidate();
+		}
+
+		// The indexes of the first and one past the last character in sight.
+		void GetVisibleRange(out int first, out int last) {
+			first = GetCharIndexFromPosition(Point.Empty);
+			last = Math.Min(styles.Length, GetCharIndexFromPosition(new Point(ClientSize.Width, ClientSize.Height)) + 1);
+		}
+
+		// Gives each visible run of characters whose colour changed that colour, then puts the
+		// document's selection back. Setting a colour is slow in the box, so the rest waits
+		// until it is scrolled into sight.
+		void ApplyColours() {
+			int first, last;
+			GetVisibleRange(out first, out last);
+			bool changed = false;
 			syncing = true;
-			for (int i = 0; i < text.Length; ) {
+			for (int i = first; i < last; ) {
 				if (applied[i] == styles[i].Fore) { i++; continue; }
 				int j = i + 1;
-				while (j < text.Length && styles[j].Fore == styles[i].Fore) j++;
+				while (j < last && styles[j].Fore == styles[i].Fore) j++;
 				base.Select(i, j - i);
 				SelectionColor = styles[i].Fore;
 				for (int k = i; k < j; k++) applied[k] = styles[i].Fore;
+				changed = true;
 				i = j;
 			}
-			int anchor, caret;
-			document.GetSelection(out anchor, out caret);
-			base.Select(Math.Min(anchor, caret), Math.Abs(caret - anchor));
+			if (changed) {
+				int anchor, caret;
+				document.GetSelection(out anchor, out caret);
+				base.Select(Math.Min(anchor, caret), Math.Abs(caret - anchor));
+			}
 			syncing = false;
-			overlays = styles;
-			Invalidate();
 		}
 
 		protected override void OnInvalidated(InvalidateEventArgs e) {
@@ -347,7 +363,9 @@ namespace Sgry.Azuki.WinForms {
 
 		protected override void WndProc(ref Message m) {
 			base.WndProc(ref m);
-			if (m.Msg == WM_PAINT) PaintOverlays();
+			if (m.Msg != WM_PAINT || document == null || styles.Length != document.Length || styles.Length == 0) return;
+			ApplyColours();
+			PaintOverlays();
 		}
 
 		// Paints each visible run of characters with the same overlay, one piece a line.
@@ -355,18 +373,18 @@ namespace Sgry.Azuki.WinForms {
 			Region clip = invalid ?? new Region(ClientRectangle);
 			invalid = null;
 			string text = document.Text;
-			if (overlays.Length != text.Length || text.Length == 0) return;
-			int first = GetCharIndexFromPosition(Point.Empty);
-			int last = Math.Min(text.Length, GetCharIndexFromPosition(new Point(ClientSize.Width, ClientSize.Height)) + 1);
+			int first, last;
+			GetVisibleRange(out first, out last);
 			using (Graphics g = CreateGraphics()) {
 				g.Clip = clip;
 				for (int i = first; i < last; ) {
-					Style o = overlays[i];
+					Style o = styles[i];
 					if (o.Back.IsEmpty && o.Line.IsEmpty) { i++; continue; }
-					Point p = GetPositionFromCharIndex(i), q = p;
+					// q is where character j is drawn; the run ends where the style or the line changes.
 					int j = i + 1;
-					while (j < text.Length && overlays[j].Back == o.Back && overlays[j].Line == o.Line
-						&& (q = GetPositionFromCharIndex(j)).Y == p.Y) j++;
+					Point p = GetPositionFromCharIndex(i), q = j < text.Length ? GetPositionFromCharIndex(j) : p;
+					while (j < text.Length && q.Y == p.Y && styles[j].Back == o.Back && styles[j].Line == o.Line)
+						if (++j < text.Length) q = GetPositionFromCharIndex(j);
 					int right = (j < text.Length && q.Y == p.Y) ? q.X
 						: p.X + TextRenderer.MeasureText(g, text.Substring(i, j - i).TrimEnd('\r', '\n'), Font, Size.Empty, TextFormatFlags.NoPadding).Width;
 					if (!o.Back.IsEmpty)

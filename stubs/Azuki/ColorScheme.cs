@@ -20,7 +20,6 @@ namespace Sgry.Azuki {
 		Character,
 		Comment,
 		Keyword,
-		Keyword2,
 		Macro,
 		ElementName,
 		Attribute,
