@@ -390,7 +390,6 @@ namespace Sgry.Azuki.WinForms {
 					if (!o.Back.IsEmpty)
 						using (var brush = new SolidBrush(Color.FromArgb(128, o.Back)))
 							g.FillRectangle(brush, p.X, p.Y, right - p.X, Font.Height);
-					// LineStyle has only Dashed.
 					if (!o.Line.IsEmpty)
 						using (var pen = new Pen(o.Line) { DashStyle = DashStyle.Dash })
 							g.DrawLine(pen, p.X, p.Y + Font.Height - 1, right, p.Y + Font.Height - 1);

@@ -35,17 +35,17 @@ namespace Sgry.Azuki {
 
 	public class BgColorTextDecoration : TextDecoration {
 		public BgColorTextDecoration(Color background) { Background = background; }
-		public Color Background { get; }
+		internal Color Background { get; }
 	}
 
-	/// <summary>The text box draws any underline solid and in the text colour.</summary>
+	/// <summary>
+	/// The line is drawn dashed, LineStyle's only style; a transparent colour means the text's.
+	/// </summary>
 	public class UnderlineTextDecoration : TextDecoration {
 		public UnderlineTextDecoration(LineStyle lineStyle, Color lineColor) {
-			LineStyle = lineStyle;
 			LineColor = lineColor;
 		}
-		public LineStyle LineStyle { get; }
-		public Color LineColor { get; }
+		internal Color LineColor { get; }
 	}
 
 	public class ColorScheme {

@@ -42,7 +42,7 @@ namespace Sgry.Azuki {
 		public event SelectionChangedEventHandler SelectionChanged;
 		public event ContentChangedEventHandler ContentChanged;
 
-		public Document() {
+		internal Document() {
 			WatchPatterns = new WatchPatternSet(this);
 		}
 

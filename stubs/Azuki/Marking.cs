@@ -13,8 +13,8 @@ namespace Sgry.Azuki {
 			ID = id;
 			Name = name;
 		}
-		public int ID { get; }
-		public string Name { get; }
+		internal int ID { get; }
+		internal string Name { get; }
 	}
 
 	public static class Marking {
