@@ -231,8 +231,10 @@ namespace Sgry.Azuki.WinForms {
 		protected override void OnSelectionChanged(EventArgs e) {
 			base.OnSelectionChanged(e);
 			if (syncing || document == null) return;
+			// Mono's SelectionLength counts one more where the selection takes a line end, while
+			// SelectedText is right.
 			int begin = Math.Min(SelectionStart, document.Length);
-			document.Select(begin, Math.Min(begin + SelectionLength, document.Length), true);
+			document.Select(begin, Math.Min(begin + SelectedText.Length, document.Length), true);
 		}
 
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData) {
