@@ -275,7 +275,17 @@ namespace Sgry.Azuki.WinForms {
 
 		protected override void OnFontChanged(EventArgs e) {
 			base.OnFontChanged(e);
-			// The box gives all its text the new font, so every character gets its colour again.
+			ForgetColours();
+		}
+
+		protected override void OnForeColorChanged(EventArgs e) {
+			base.OnForeColorChanged(e);
+			ForgetColours();
+		}
+
+		// A new font or text colour goes to all of the box's text, wiping the characters' colours,
+		// so every character gets its colour again.
+		void ForgetColours() {
 			for (int i = 0; i < applied.Count; i++) applied[i] = null;
 			RequestRecolour();
 		}
@@ -295,8 +305,7 @@ namespace Sgry.Azuki.WinForms {
 		Style StyleOf(CharClass klass, uint marks) {
 			Style s;
 			scheme.GetColor(klass, out s.Fore, out s.Back);
-			if (s.Fore.IsEmpty) s.Fore = scheme.ForeColor;
-			if (s.Back.IsEmpty) s.Back = scheme.BackColor;
+			if (s.Fore.IsEmpty) s.Fore = ForeColor;
 			s.Line = Color.Empty;
 			for (int id = 0; id < 32; id++) {
 				if ((marks & (1u << id)) == 0) continue;
@@ -308,6 +317,7 @@ namespace Sgry.Azuki.WinForms {
 					if (s.Line.A == 0) s.Line = s.Fore;
 				}
 			}
+			// No overlay where the background is the scheme's.
 			if (s.Back == scheme.BackColor) s.Back = Color.Empty;
 			return s;
 		}
@@ -318,8 +328,9 @@ namespace Sgry.Azuki.WinForms {
 			string text = document.Text;
 			var classes = new CharClass[text.Length];
 			if (highlighter != null) highlighter.Highlight(text, classes);
-			if (BackColor != scheme.BackColor) BackColor = scheme.BackColor;
-			if (ForeColor != scheme.ForeColor) ForeColor = scheme.ForeColor;
+			// An empty scheme colour leaves the box's own.
+			if (!scheme.BackColor.IsEmpty && BackColor != scheme.BackColor) BackColor = scheme.BackColor;
+			if (!scheme.ForeColor.IsEmpty && ForeColor != scheme.ForeColor) ForeColor = scheme.ForeColor;
 			styles = new Style[text.Length];
 			for (int i = 0; i < text.Length; i++) styles[i] = StyleOf(classes[i], document.MarksAt(i));
 			Invalidate();
