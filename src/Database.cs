@@ -735,7 +735,7 @@ namespace iCBM3
 		/// strings. Those strings compare as text, so the fixed "yyyy/MM/dd HH:mm:ss" format keeps
 		/// the order correct. "-" stays when there are no articles.
 		/// </summary>
-		private static void SetFeedStatus(FavNode inNode)
+		internal static void SetFeedStatus(FavNode inNode)
 		{
 			FavStatus favStatus = FavStatus.Read;
 			string amin, vmin;

@@ -257,7 +257,7 @@ namespace iCBM3
 		/// Reads an outline XML file. curNode follows nesting: each folder outline descends into
 		/// the new folder, and the matching end tag climbs back to its parent.
 		/// </summary>
-		static void LoadOPML(string inPath, FavNode inNode)
+		internal static void LoadOPML(string inPath, FavNode inNode)
 		{
 			try{
 				using(XmlTextReader xr = new XmlTextReader(inPath))
