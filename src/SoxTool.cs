@@ -438,8 +438,12 @@ namespace iCBM3
 			Database.Edit();
 			Raise(() =>
 			{
-				DispResult?.Invoke(stopped ? "更新チェックを中止しました" :
-					string.Format("更新チェック完了：{0}件（最新 {1}件, エラー {2}件）", done, Database.RecentItemsCount, errors));
+				// A run after a reload with nothing due leaves the status bar to the reload's result.
+				if (stopped || done > 0)
+				{
+					DispResult?.Invoke(stopped ? "更新チェックを中止しました" :
+						string.Format("更新チェック完了：{0}件（最新 {1}件, エラー {2}件）", done, Database.RecentItemsCount, errors));
+				}
 				DispRecentCheckItemsCount?.Invoke(Database.RecentItemsCount);
 				RefreshFolder?.Invoke();
 				ClearCurrentNewsParameter?.Invoke();
