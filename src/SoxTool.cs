@@ -125,7 +125,7 @@ namespace iCBM3
 					client.DefaultRequestHeaders.TryAddWithoutValidation(line.Substring(0, colon).Trim(), line.Substring(colon + 1).Trim());
 				}
 			}
-			// A name that is empty or unknown leaves the encoding to the page itself.
+			// The encoding for pages that name none; an empty or unknown name leaves UTF-8.
 			try
 			{
 				client_encoding = Encoding.GetEncoding(PrefTool.client_encode);
@@ -1052,7 +1052,8 @@ namespace iCBM3
 		private static void SetHatenaTag(FavNode inNode, string inJson)
 		{
 			Dictionary<string, int> count = new Dictionary<string, int>();
-			// The service answers a bare null (which the reader refuses) for an address it holds no bookmark of.
+			// The service answers a bare null, which the reader refuses, for an address it holds
+			// no bookmark of.
 			JsonData root = (inJson.Trim() == "null") ? null : JsonMapper.ToObject(inJson);
 			if (root != null && root.IsObject && root.ContainsKey("bookmarks"))
 			{
