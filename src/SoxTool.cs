@@ -17,12 +17,6 @@ using LitJson;
 namespace iCBM3
 {
 	/// <summary>
-	/// Result of SoxTool.GetNextCheckTime. Only OTHER (0) gives back a time that still lies ahead;
-	/// NEXT means the check is due now, UNDEFINED that the entry has no cycle.
-	/// </summary>
-	public enum NCT_STATUS { OTHER, NEXT, UNDEFINED }
-
-	/// <summary>
 	/// Network engine: update checks of watched pages and feeds, and the fetches the other parts
 	/// of the program ask for. Every event is raised on the thread of the window given to Setup.
 	/// </summary>
