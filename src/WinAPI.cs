@@ -94,9 +94,13 @@ namespace iCBM3
 				{
 					int pid;
 					string[] mark;
-					if (!int.TryParse(Path.GetFileName(file), out pid) || pid == self || !IsRunning(pid)
-					|| (mark = ReadMarker(pid)) == null)
+					if (!int.TryParse(Path.GetFileName(file), out pid) || pid == self) continue;
+					if (!IsRunning(pid))
+					{
+						File.Delete(file);      // left by an instance that did not close normally
 						continue;
+					}
+					if ((mark = ReadMarker(pid)) == null) continue;
 					if (!inCheck || mark[1] == PrefTool.path_dir_user) return (IntPtr)pid;
 				}
 				return IntPtr.Zero;

@@ -41,9 +41,7 @@ namespace iCBM3
 
 		public static bool GetString(ref string outV, string inAttr, XmlElement inE)
 		{
-			if (inE == null || !inE.HasAttribute(inAttr)) return false;
-			outV = inE.GetAttribute(inAttr);
-			return true;
+			return Take(Attribute(inE, inAttr), ref outV, Text);
 		}
 
 		// The first attribute present wins (the newer name first, then the older one).
@@ -54,57 +52,34 @@ namespace iCBM3
 
 		public static bool GetInt32(ref int outV, string inAttr, XmlElement inE)
 		{
-			string s = null;
-			int v;
-			if (!GetString(ref s, inAttr, inE) || !int.TryParse(s, out v)) return false;
-			outV = v;
-			return true;
+			return Take(Attribute(inE, inAttr), ref outV, int.TryParse);
 		}
 
 		public static bool GetSingle(ref float outV, string inAttr, XmlElement inE)
 		{
-			string s = null;
-			float v;
-			if (!GetString(ref s, inAttr, inE) || !float.TryParse(s, out v)) return false;
-			outV = v;
-			return true;
+			return Take(Attribute(inE, inAttr), ref outV, float.TryParse);
 		}
 
 		public static bool GetDouble(ref double outV, string inAttr, XmlElement inE)
 		{
-			string s = null;
-			double v;
-			if (!GetString(ref s, inAttr, inE) || !double.TryParse(s, out v)) return false;
-			outV = v;
-			return true;
+			return Take(Attribute(inE, inAttr), ref outV, double.TryParse);
 		}
 
 		public static bool GetBoolean(ref bool outV, string inAttr, XmlElement inE)
 		{
-			string s = null;
-			bool v;
-			if (!GetString(ref s, inAttr, inE) || !bool.TryParse(s, out v)) return false;
-			outV = v;
-			return true;
+			return Take(Attribute(inE, inAttr), ref outV, bool.TryParse);
 		}
 
 		public static bool GetColor(ref Color outV, string inAttr, XmlElement inE)
 		{
-			string s = null;
-			Color v;
-			if (!GetString(ref s, inAttr, inE) || !ParseColor(s, out v)) return false;
-			outV = v;
-			return true;
+			return Take(Attribute(inE, inAttr), ref outV, ParseColor);
 		}
 
 		// Reader attributes (the current element of an XmlTextReader)
 
 		public static bool GetString(ref string outV, string inAttr, XmlTextReader inR)
 		{
-			string s = inR.GetAttribute(inAttr);
-			if (s == null) return false;
-			outV = s;
-			return true;
+			return Take(inR.GetAttribute(inAttr), ref outV, Text);
 		}
 
 		public static bool GetString(ref string outV, string inAttr1, string inAttr2, XmlTextReader inR)
@@ -115,19 +90,40 @@ namespace iCBM3
 		// The text is kept as written; an empty date or "-" leaves outV unchanged.
 		public static bool GetString(ref string outV, XmlDateType inType, string inAttr, XmlTextReader inR)
 		{
-			string s = inR.GetAttribute(inAttr);
-			if (string.IsNullOrEmpty(s) || s == "-") return false;
-			outV = s;
-			return true;
+			return Take(inR.GetAttribute(inAttr), ref outV, DateText);
 		}
 
 		public static bool GetInt32(ref int outV, string inAttr, XmlTextReader inR)
 		{
-			string s = inR.GetAttribute(inAttr);
-			int v;
-			if (s == null || !int.TryParse(s, out v)) return false;
+			return Take(inR.GetAttribute(inAttr), ref outV, int.TryParse);
+		}
+
+		private delegate bool Parser<T>(string inText, out T outV);
+
+		// Sets outV only when the attribute was there (inText not null) and parses.
+		private static bool Take<T>(string inText, ref T outV, Parser<T> inParse)
+		{
+			T v;
+			if (inText == null || !inParse(inText, out v)) return false;
 			outV = v;
 			return true;
+		}
+
+		private static string Attribute(XmlElement inE, string inAttr)
+		{
+			return (inE != null && inE.HasAttribute(inAttr)) ? inE.GetAttribute(inAttr) : null;
+		}
+
+		private static bool Text(string inText, out string outV)
+		{
+			outV = inText;
+			return true;
+		}
+
+		private static bool DateText(string inText, out string outV)
+		{
+			outV = inText;
+			return inText.Length > 0 && inText != "-";
 		}
 
 		// Colours: a known colour by its name, any other as #RRGGBB (#AARRGGBB when not opaque).
