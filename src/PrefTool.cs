@@ -257,7 +257,7 @@ namespace iCBM3
 			{
 			path_sys_localdata = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 			path_sys_favorites = Environment.GetFolderPath(Environment.SpecialFolder.Favorites);
-			string disk_top = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System));
+			string disk_top = Path.GetPathRoot(Environment.GetFolderPath(Environment.SpecialFolder.System) + Path.DirectorySeparatorChar);
 			string tmp = "Program Files";
 			// On 64-bit Windows the 32-bit "(x86)" folder is path_sys_program and the plain folder
 			// is path_sys_program64. On 32-bit systems both point to the same folder.
