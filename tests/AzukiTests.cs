@@ -7,6 +7,8 @@ using Xunit;
 namespace iCBM3.Tests {
 
 	public class AzukiTests {
+		public AzukiTests() { TestStart.Fresh(); }
+
 		static AzukiControl Setup(EditorSet set) {
 			set.f_name = "DejaVu Sans";
 			set.f_size = 10;

@@ -8,7 +8,7 @@ namespace iCBM3.Tests
 	{
 		public ParameterTests()
 		{
-			PrefTool.regex_timeout = 5;
+			TestStart.Fresh();
 		}
 
 		// TextConverterWindow.Convert: Prepare once per run, then Convert for each checked node.
