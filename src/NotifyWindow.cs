@@ -129,11 +129,31 @@ namespace iCBM3
 		protected const int SW_SHOWNOACTIVATE = 4;
 		protected const int SW_HIDEWINDOW = 0;
 
-		[System.Runtime.InteropServices.DllImport("user32.dll")]
-		protected static extern bool ShowWindow(IntPtr hWnd, int flags);
+		[System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "ShowWindow")]
+		private static extern bool ShowWindow32(IntPtr hWnd, int flags);
 
-		[System.Runtime.InteropServices.DllImport("user32.dll")]
-		protected static extern bool SetWindowPos(IntPtr hWnd, int hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
+		[System.Runtime.InteropServices.DllImport("user32.dll", EntryPoint = "SetWindowPos")]
+		private static extern bool SetWindowPos32(IntPtr hWnd, int hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags);
+
+		// Mono has no user32 (its SetWindowPos does nothing), so there the form itself is shown,
+		// hidden and placed.
+		protected static bool ShowWindow(IntPtr hWnd, int flags)
+		{
+			if (!WinAPI.IsMono)
+				return ShowWindow32(hWnd, flags);
+			Control.FromHandle(hWnd).Visible = (flags != SW_HIDEWINDOW);
+			return true;
+		}
+
+		protected static bool SetWindowPos(IntPtr hWnd, int hWndInsertAfter, int X, int Y, int cx, int cy, uint uFlags)
+		{
+			if (!WinAPI.IsMono)
+				return SetWindowPos32(hWnd, hWndInsertAfter, X, Y, cx, cy, uFlags);
+			Form form = (Form)Control.FromHandle(hWnd);
+			form.TopMost = (hWndInsertAfter == HWND_TOPMOST);
+			form.SetBounds(X, Y, cx, cy);
+			return true;
+		}
 
 		#endregion
 		#region Constructor, Dispose

@@ -25,7 +25,7 @@ namespace iCBM3
 		private const int WM_COPYDATA = 0x004A;
 		private const int WM_APP1 = 0x8000;
 
-		private static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
+		public static readonly bool IsMono = Type.GetType("Mono.Runtime") != null;
 
 		[StructLayout(LayoutKind.Sequential)]
 		private struct COPYDATASTRUCT
