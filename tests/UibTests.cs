@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Xunit;
+
+namespace iCBM3.Tests
+	{
+	// Checks made while using the program: update checks, the browser panel, bookmark import and export.
+	public class UibTests
+		{
+		// A Chrome file exported from the shipped template is read back by FavReader, whose reader
+		// needs date_added on every folder, the roots included.
+		[Fact]
+		public void ChromeExportFromTheTemplateReadsBack()
+			{
+			Constants.Setup();
+			PrefTool.path_dir_user = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-uib-" + Guid.NewGuid().ToString("N"))).FullName;
+			PrefTool.path_file_errlog = PrefTool.GetUserPath("ErrorLog.txt");
+			typeof(PrefTool).GetField("path_dir_jsons", BindingFlags.NonPublic | BindingFlags.Static)
+				.SetValue(null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "parts", "jsons"));
+			PrefTool.defines_dic = new Dictionary<string, string>();
+			PrefTool.SetDefinesDictionary("export_template_chrome = chrome.json");
+			PrefTool.bookmarks = new List<BookmarkFile>();
+			PrefTool.bookmark_max_read = 1;
+			PrefTool.Root = new FavNode();
+			string path = PrefTool.GetUserPath("Bookmarks");
+			Assert.False(FavWriter.SaveChrome(path, new FavNode(FavType.Folder, "export"), false));
+			BookmarkFile bf = new BookmarkFile(BookmarkType.Chrome, true, false, "chrome", path, "", -1);
+			bf.Reload = true;
+			PrefTool.bookmarks.Add(bf);
+			var result = FavReader.LoadFav(null).Result;
+			Assert.Equal(0, result.Item3);
+			Assert.Equal(1, result.Item1);
+			Assert.Equal(2, bf.node.child.Count);
+			}
+		}
+	}
