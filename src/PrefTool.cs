@@ -1360,7 +1360,7 @@ namespace iCBM3
 			// LocalData, AppData, Program Files. On 64-bit systems path_sys_program is the "(x86)"
 			// folder and is tested before the plain one. That order matters, because "Program
 			// Files" is a prefix of "Program Files (x86)".
-			if (temp.Contains(path_sys_favorites))
+			if (path_sys_favorites.Length > 0 && temp.Contains(path_sys_favorites))
 				temp = temp.Replace(path_sys_favorites, "{Favorites}");
 			else if (temp.Contains(path_sys_localdata))
 				temp = temp.Replace(path_sys_localdata, "{LocalData}");
