@@ -7,15 +7,21 @@ using Xunit;
 namespace iCBM3.Tests
 	{
 	// Checks made while using the program: update checks, the browser panel, bookmark import and export.
+	[Collection("SoxTool")]
 	public class UibTests
 		{
+		static string TempDir()
+			{
+			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-uib-" + Guid.NewGuid().ToString("N"))).FullName;
+			}
+
 		// A Chrome file exported from the shipped template is read back by FavReader, whose reader
 		// needs date_added on every folder, the roots included.
 		[Fact]
 		public void ChromeExportFromTheTemplateReadsBack()
 			{
 			Constants.Setup();
-			PrefTool.path_dir_user = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-uib-" + Guid.NewGuid().ToString("N"))).FullName;
+			PrefTool.path_dir_user = TempDir();
 			PrefTool.path_file_errlog = PrefTool.GetUserPath("ErrorLog.txt");
 			typeof(PrefTool).GetField("path_dir_jsons", BindingFlags.NonPublic | BindingFlags.Static)
 				.SetValue(null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "parts", "jsons"));
@@ -33,6 +39,23 @@ namespace iCBM3.Tests
 			Assert.Equal(0, result.Item3);
 			Assert.Equal(1, result.Item1);
 			Assert.Equal(2, bf.node.child.Count);
+			}
+
+		// A browser registered with an ordinary path is kept, and the launcher can find it, where
+		// the system has no Favorites folder (Mono gives an empty name).
+		[Fact]
+		public void BrowserIsKeptWhereTheSystemHasNoFavoritesFolder()
+			{
+			string dir = TempDir();
+			typeof(PrefTool).GetField("path_dir_script", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dir);
+			PrefTool.path_sys_favorites = "";
+			PrefTool.path_sys_localdata = PrefTool.path_sys_appdata = Path.Combine(dir, "data");
+			PrefTool.path_sys_program = PrefTool.path_sys_program64 = Path.Combine(dir, "Program Files");
+			string exe = Path.Combine(TempDir(), "browser");
+			File.WriteAllText(exe, "");
+			BrowserFile browser = new BrowserFile(BrowserType.Unknown, true, "browser", exe, "");
+			Assert.Equal(exe, browser.FullPath);
+			Assert.True(browser.Active);
 			}
 		}
 	}
