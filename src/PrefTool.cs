@@ -32,8 +32,8 @@ namespace iCBM3
 		public static string selected_last;			// 前回選択したフォルダのパス
 		public static string selected_home;			// 初期表示フォルダパス
 		public static bool selected_home_start;		// 前回選択したフォルダを起動時に開くか
-		public static int bookmark_max_read;		// ブックマークから読み込む項目の最大数
-		public static int bookmark_max_write;		// ブックマークに書き出す項目の最大数
+		public static int bookmark_max_read;		// ブックマークを読み込む最大同時アクセス数
+		public static int bookmark_max_write;		// ブックマークに書き出す最大同時アクセス数
 		public static List<BookmarkFile> bookmarks;	// ブックマーク設定
 		public static List<BrowserFile> browsers;	// ブラウザ設定
 		public static int launch_browser_default;	// 既定のブラウザ
