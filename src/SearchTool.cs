@@ -387,12 +387,12 @@ namespace iCBM3
 			if (inMode == SearchMode.ScanHistory)
 			{
 				// With no where clause, history searches cover every browser and bookmark searches
-				// cover the root.
+				// cover every folder under the root.
 				if (where.Count==0) where.AddRange(AllHistories);
 			}
 			else
 			{
-				if (where.Count==0) where.Add(new SearchWhere(PrefTool.Root, SearchWhereOptions.None));
+				if (where.Count==0) where.Add(new SearchWhere(PrefTool.Root, SearchWhereOptions.Flat));
 			}
 
 			search_where = where.ToArray();
