@@ -15,10 +15,10 @@ namespace iCBM3.Tests
 		// Under the test host Application.StartupPath is the runner's folder, not the build output,
 		// so PrefTool.Setup would not find default/ and parts/ there. Its folders are pointed at the
 		// copies beside this assembly instead, with the lists Setup makes, for a fresh user folder.
-		static void StartFresh()
+		internal static void StartFresh()
 			{
 			Constants.Setup();
-			string root = Path.GetDirectoryName(typeof(PrefTool).Assembly.Location);
+			string root = Path.GetDirectoryName(new Uri(typeof(PrefTool).Assembly.CodeBase).LocalPath);
 			PrefTool.path_dir_user = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-defaults-" + Guid.NewGuid().ToString("N"))).FullName;
 			PrefTool.path_file_errlog = PrefTool.GetUserPath("ErrorLog.txt");
 			SetFolder("path_file_pref", PrefTool.GetUserPath("iCBM3.XML"));
@@ -43,13 +43,13 @@ namespace iCBM3.Tests
 			}
 
 		// PrefTool's own settings loader, as Setup calls it.
-		static bool LoadPref(string path)
+		internal static bool LoadPref(string path)
 			{
 			MethodInfo load = typeof(PrefTool).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static, null, new Type[] { typeof(string), typeof(string), typeof(bool) }, null);
 			return (bool)load.Invoke(null, new object[] { path, "", true });
 			}
 
-		static ImageList LoadIconList()
+		internal static ImageList LoadIconList()
 			{
 			ImageList list = new ImageList();
 			list.ImageStream = (ImageListStreamer)new ComponentResourceManager(typeof(MainWindow)).GetObject("IconList.ImageStream");

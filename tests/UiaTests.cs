@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using System.Drawing;
+using Sgry.Azuki;
+using Sgry.Azuki.WinForms;
+using Xunit;
+
+namespace iCBM3.Tests
+{
+	// Faults that using the main window brought up: bookmark search, preferences, editor sets.
+	public class UiaTests
+	{
+		// MainWindow: SearchBar.Search -> SearchTool.Start. A search with no where clause takes
+		// in items in folders under the bookmark files, not only the bookmark files themselves.
+		[Fact]
+		public void BookmarkSearchWithoutWhereFindsNestedItems()
+		{
+			PrefTool.defines_dic = new Dictionary<string, string>();
+			PrefTool.SetDefinesDictionary("search_implicit_options = i");
+			PrefTool.bookmark_max_read = 4;
+			PrefTool.regex_timeout = 5;
+			FavNode root = PrefTool.Root = new FavNode();
+			FavNode folder = root.AddFolder("scrap").AddFolder("FolderA");
+			folder.AddItem("Item Uno", "http://127.0.0.1/one.html");
+			folder.AddItem("Item Dos", "http://127.0.0.1/two.html");
+			string err = null;
+			SearchTool.DispError += (m) => err = m;
+			FavNode found = SearchTool.Start(new SearchParameter(CommandType.SearchBookmark, "Uno"));
+			Assert.True(found != null, err);
+			Assert.Equal(new[] { "Item Uno" }, found.child.Select(n => n.title));
+		}
+
+		// MainWindow: Option -> OpenPrefWindow -> new PrefWindow(), which puts the settings into
+		// its controls; the shipped settings have to fit them.
+		[Fact]
+		public void PreferencesWindowOpensOnTheDefaultSettings()
+		{
+			DefaultsTests.StartFresh();
+			Assert.True(DefaultsTests.LoadPref(PrefTool.GetDefaultPath("default_iCBM3.XML")));
+			AppearanceTool.Setup();
+			ImageList32.Setup(DefaultsTests.LoadIconList());
+			using (PrefWindow win = new PrefWindow())
+				Assert.Equal(DialogResult.None, win.DialogResult);
+		}
+
+		// The editor panel's set menu -> SetNowEditorSet -> AzukiTool.Setup: the shipped XML set
+		// gives its character classes colours of their own.
+		[Fact]
+		public void DefaultXmlEditorSetColoursElementNames()
+		{
+			DefaultsTests.StartFresh();
+			AppearanceTool.Setup();
+			EditorSet xml = AppearanceTool.info_editor_sets.Find(s => s.type == "Azuki_XML");
+			AzukiControl azc = new AzukiControl();
+			AzukiTool.Setup(azc, xml);
+			azc.ColorScheme.GetColor(CharClass.ElementName, out Color fore, out Color back);
+			Assert.False(fore.IsEmpty);
+			Assert.NotEqual(xml.fg_text.ToArgb(), fore.ToArgb());
+		}
+	}
+}
