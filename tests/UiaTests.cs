@@ -6,6 +6,9 @@ using Sgry.Azuki;
 using Sgry.Azuki.WinForms;
 using Xunit;
 
+// The test classes share PrefTool's static folders and settings, so they run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace iCBM3.Tests
 {
 	// Faults that using the main window brought up: bookmark search, preferences, editor sets.
