@@ -12,7 +12,7 @@ namespace iCBM3.Tests
 	// The start from the shipped default files: settings, appearance, menus and MainWindow's resources.
 	public class DefaultsTests
 		{
-		static ImageList LoadIconList()
+		internal static ImageList LoadIconList()
 			{
 			ImageList list = new ImageList();
 			list.ImageStream = (ImageListStreamer)new ComponentResourceManager(typeof(MainWindow)).GetObject("IconList.ImageStream");
