@@ -223,10 +223,13 @@ namespace Sgry.Azuki {
 			owner.OnMarksChanged();
 		}
 
-		/// <summary>Null when no pattern is registered for the id.</summary>
+		/// <summary>The pattern of the id; an id with none gets an empty one (the editor panel
+		/// clears the search highlight through it before any search).</summary>
 		public WatchPattern Get(int markingID) {
 			WatchPattern p;
-			return patterns.TryGetValue(markingID, out p) ? p : null;
+			if (!patterns.TryGetValue(markingID, out p))
+				Register(p = new WatchPattern(markingID, null));
+			return p;
 		}
 
 		internal void Rescan() {
