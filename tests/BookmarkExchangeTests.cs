@@ -8,11 +8,11 @@ namespace iCBM3.Tests
 	{
 	// Checks made while using the program: update checks, the browser panel, bookmark import and export.
 	[Collection("SoxTool")]
-	public class UibTests
+	public class BookmarkExchangeTests
 		{
 		static string TempDir()
 			{
-			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-uib-" + Guid.NewGuid().ToString("N"))).FullName;
+			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-exchange-" + Guid.NewGuid().ToString("N"))).FullName;
 			}
 
 		// A Chrome file exported from the shipped template is read back by FavReader, whose reader

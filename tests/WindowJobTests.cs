@@ -9,7 +9,7 @@ using Xunit;
 namespace iCBM3.Tests
 {
 	// Faults that using the main window brought up: bookmark search, preferences, editor sets.
-	public class UiaTests
+	public class WindowJobTests
 	{
 		// MainWindow: SearchBar.Search -> SearchTool.Start. A search with no where clause takes
 		// in items in folders under the bookmark files, not only the bookmark files themselves.
