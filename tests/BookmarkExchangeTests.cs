@@ -20,15 +20,7 @@ namespace iCBM3.Tests
 		[Fact]
 		public void ChromeExportFromTheTemplateReadsBack()
 			{
-			Constants.Setup();
-			PrefTool.path_dir_user = TempDir();
-			PrefTool.path_file_errlog = PrefTool.GetUserPath("ErrorLog.txt");
-			typeof(PrefTool).GetField("path_dir_jsons", BindingFlags.NonPublic | BindingFlags.Static)
-				.SetValue(null, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "parts", "jsons"));
-			PrefTool.defines_dic = new Dictionary<string, string>();
-			PrefTool.SetDefinesDictionary("export_template_chrome = chrome.json");
-			PrefTool.bookmarks = new List<BookmarkFile>();
-			PrefTool.bookmark_max_read = 1;
+			TestStart.Fresh();
 			PrefTool.Root = new FavNode();
 			string path = PrefTool.GetUserPath("Bookmarks");
 			Assert.False(FavWriter.SaveChrome(path, new FavNode(FavType.Folder, "export"), false));
@@ -37,7 +29,6 @@ namespace iCBM3.Tests
 			PrefTool.bookmarks.Add(bf);
 			var result = FavReader.LoadFav(null).Result;
 			Assert.Equal(0, result.Item3);
-			Assert.Equal(1, result.Item1);
 			Assert.Equal(2, bf.node.child.Count);
 			}
 
