@@ -1,12 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Xunit;
 
 namespace iCBM3.Tests
 	{
-	// Checks made while using the program: update checks, the browser panel, bookmark import and export.
+	// Bookmark export read back, and a browser kept for the launcher.
 	[Collection("SoxTool")]
 	public class BookmarkExchangeTests
 		{
