@@ -1153,7 +1153,8 @@ namespace iCBM3
 								// folderNode is set on the first folder or link, so DD comment
 								// lines before that are ignored.
 								folderNode = theNode; // key of new item
-								s = s.Substring(pos += 7);
+								s = s.Substring(pos + 7);
+								pos = 0;
 								
 								Match m = HtmlTool.MatchAttribute(s);
 								bool blnBar = false;
@@ -1173,8 +1174,9 @@ namespace iCBM3
 									// holds the title.
 									pos = m.Index + m.Length;
 								}
-								str = HttpUtility.HtmlDecode(HtmlTool.GetInnerText(s.Substring(pos)));
+								str = HtmlTool.GetInnerText(s.Substring(pos));
 								theNode = theNode.AddFolder(str);
+								itemNode = theNode;
 								theNode.added = dateAdded;
 								if(blnBar)
 									FavTool.SetSpecialFolderType(theNode, SpecialFolderType.Firefox_ToolBar);
@@ -1208,7 +1210,8 @@ namespace iCBM3
 								title = theDesc = visitURL = "";
 								feedURL = "";
 								dateVisited = "-";
-								s = s.Substring(pos += 6);
+								s = s.Substring(pos + 6);
+								pos = 0;
 								
 								for(Match m = HtmlTool.MatchAttribute(s); m.Success; m = m.NextMatch())
 								{
@@ -1229,7 +1232,7 @@ namespace iCBM3
 									}
 									pos = m.Index + m.Length;
 								}
-								title = HttpUtility.HtmlDecode(HtmlTool.GetInnerText(s.Substring(pos)));
+								title = HtmlTool.GetInnerText(s.Substring(pos));
 								
 								if(feedURL.Length > 0) { // RSS
 									itemNode = folderNode.AddNode(Database.Bind(title, theDesc, visitURL, feedURL));
@@ -1759,7 +1762,7 @@ namespace iCBM3
 							}
 							else if(startContent)
 							{
-								ar = s.Split(sep);
+								ar = s.Split(sep, 2);
 								if(ar.Length == 2)
 								{
 									switch(ar[0])

@@ -543,9 +543,7 @@ namespace iCBM3 {
 			bool rs=true;
 			try {
 				FileInfo objFI = new FileInfo(inPath);
-				// OpenWrite does not truncate. If the existing file is longer than the new
-				// content, its tail bytes remain.
-				using (BinaryWriter outData = new BinaryWriter(objFI.OpenWrite(), Constants.ENCODE_SJIS)) {
+				using (BinaryWriter outData = new BinaryWriter(objFI.Create(), Constants.ENCODE_SJIS)) {
 					outData.Write(Constants.ENCODE_SJIS.GetBytes("SFV-FORMAT\u001A"));
 					outData.Write((short)101);
 
@@ -688,7 +686,7 @@ namespace iCBM3 {
 				FileInfo objFI = new FileInfo(inPath);
 				// This writer uses the default encoding, but it only ever writes raw byte arrays
 				// and numbers.
-				using (BinaryWriter outData = new BinaryWriter(objFI.OpenWrite())) {
+				using (BinaryWriter outData = new BinaryWriter(objFI.Create())) {
 					outData.Write(Constants.ENCODE_SJIS.GetBytes("FenrirBookmark File\u001A"));
 					outData.Write(102);
 					outData.Write(2);
@@ -1852,7 +1850,7 @@ namespace iCBM3 {
 							flag=true;
 						}
 						string kw;
-						if ((kw=Macros.GetString(comment,MacroKey.temp,SubKey.firefox_keyword,null))!=null) {
+						if ((kw=Macros.GetString(inNode.comment,MacroKey.temp,SubKey.firefox_keyword,null))!=null) {
 							metaObj["Nickname"]=kw;
 							flag=true;
 						}

@@ -47,5 +47,33 @@ namespace iCBM3.Tests
 			Assert.Equal(exe, browser.FullPath);
 			Assert.True(browser.Active);
 			}
+
+		// A Firefox HTML file as Firefox and the program's own export write it: a folder's
+		// description on the DD line after its H3 line (also as the file's first entry), a
+		// folder line with no attributes, and a title whose entities decode once.
+		[Fact]
+		public void FirefoxHtmlFolderDescriptionsAndTitlesReadIntoTheirFolders()
+			{
+			TestStart.Fresh();
+			FavReader.Setup();
+			PrefTool.Root = new FavNode();
+			string path = PrefTool.GetUserPath("bookmarks.html");
+			File.WriteAllText(path, "<!DOCTYPE NETSCAPE-Bookmark-file-1>\n<DL><p>\n"
+				+ "    <DT><H3 ADD_DATE=\"1\">First</H3>\n    <DD>first note\n    <DL><p>\n"
+				+ "        <DT><A HREF=\"http://a/\">A</A>\n"
+				+ "        <DT><H3>NoAttr</H3>\n        <DD>second note\n        <DL><p>\n"
+				+ "            <DT><A HREF=\"http://b/\">B &amp;lt;b&amp;gt;</A>\n        </DL><p>\n    </DL><p>\n</DL><p>\n");
+			BookmarkFile bf = new BookmarkFile(BookmarkType.Firefox_Html, true, false, "firefox", path, "", -1);
+			bf.Reload = true;
+			PrefTool.bookmarks.Add(bf);
+			var result = FavReader.LoadFav(null).Result;
+			Assert.Equal(0, result.Item3);
+			FavNode first = bf.node.child[0], a = first.child[0], noAttr = first.child[1];
+			Assert.Equal("first note", first.comment);
+			Assert.Equal("", a.comment);
+			Assert.Equal("NoAttr", noAttr.title);
+			Assert.Equal("second note", noAttr.comment);
+			Assert.Equal("B &lt;b&gt;", noAttr.child[0].title);
+			}
 		}
 	}
