@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Xunit;
 
@@ -29,6 +30,32 @@ namespace iCBM3.Tests
 			var result = FavReader.LoadFav(null).Result;
 			Assert.Equal(0, result.Item3);
 			Assert.Equal(2, bf.node.child.Count);
+			}
+
+		// Opera 25 and Sleipnir 3 files exported from the shipped templates are read back with the
+		// exported folder, its item and its sub-folder.
+		[Fact]
+		public void Opera25AndSleipnir3ExportsFromTheTemplatesReadBack()
+			{
+			TestStart.Fresh();
+			FavReader.Setup();
+			FavWriter.SetFlag(true, false, false, 0, 0, 0);
+			foreach (BookmarkType type in new BookmarkType[] { BookmarkType.Opera25B, BookmarkType.Sleipnir3 })
+				{
+				FavNode folder = new FavNode(FavType.Folder, "export");
+				folder.AddNode(new FavNode(FavType.Item, "A", "", "http://a.test/"));
+				folder.AddFolder("sub");
+				string path = PrefTool.GetUserPath(type + ".json");
+				Assert.False(type == BookmarkType.Opera25B ? FavWriter.SaveOpera25(path, new FavNode[] { folder }) : FavWriter.SaveSleipnir3(path, new FavNode[] { folder }));
+				BookmarkFile bf = new BookmarkFile(type, true, false, type.ToString(), path, "", -1);
+				bf.Reload = true;
+				PrefTool.bookmarks.Add(bf);
+				Assert.Equal(0, FavReader.LoadFav(null).Result.Item3);
+				FavNode back = bf.node.child.SelectMany(n => n.child.Prepend(n)).Single(n => n.title == "export");
+				Assert.Equal(new string[] { "A", "sub" }, back.child.Select(n => n.title));
+				Assert.Equal("http://a.test/", back.child[0].url);
+				Assert.True(back.child[1].IsFolder);
+				}
 			}
 
 		// A browser registered with an ordinary path is kept, and the launcher can find it, where
