@@ -345,10 +345,10 @@ namespace iCBM3
 
         private void Search(bool record)
         {
-            // Replaces a trailing "here" after "where", "where hit" or "where flat" with the
-            // escaped last selected item. "x where flat here" keeps "where flat " and swaps only
-            // "here".
-            SetKeyword(Regex.Replace(Keyword.Text, @"(\s+where\s+((hit|flat)\s+)?)here", @"$1" + SearchTool.Escape(PrefTool.selected_last), RegexOptions.IgnoreCase));
+            // Replaces a trailing "here" after "where", "where hit", "where flat" or "where top"
+            // with the escaped last selected item. "x where flat here" keeps "where flat " and
+            // swaps only "here".
+            SetKeyword(Regex.Replace(Keyword.Text, @"(\s+where\s+((hit|flat|top)\s+)?)here", @"$1" + SearchTool.Escape(PrefTool.selected_last), RegexOptions.IgnoreCase));
             if (Search(Keyword.Text, record))
             {
                 SetAutoFocus(true);

@@ -651,7 +651,7 @@ namespace iCBM3
 					int begin, end;
 					azc.Document.GetSelection(out begin, out end);
 					int index = Math.Min(begin, end);
-					if (index >= 0 && index < azc.Document.Length)
+					if (index >= 0 && index <= azc.Document.Length)
 					{
 						SearchResult result = azc.Document.FindPrev(regex, 0, index);
 						if (result != null)

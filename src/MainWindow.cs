@@ -1330,7 +1330,7 @@ namespace iCBM3
 		        		// falls on that time. For example, with a 24 hour cycle and a target of
 		        		// 10:00 on the 2nd, lastcheck becomes 10:00 on the 1st. Only nodes with
 		        		// Entry set are changed.
-		        		node.lastcheck = time.AddHours(-Macros.GetSpan(node.comment, MacroKey.cycle, PrefTool.check_auto_cycle)).ToString("yyyy/MM/dd HH:mm:ss");
+		        		node.lastcheck = time.AddHours(-Math.Abs(Macros.GetSpan(node.comment, MacroKey.cycle, PrefTool.check_auto_cycle))).ToString("yyyy/MM/dd HH:mm:ss");
 		        		len++;
 		        	}
 		        }

@@ -1007,9 +1007,9 @@ RegexTool.prev_options = PrefTool.GetDefinedString("search_implicit_options");
 						break;
 
 					case SearchMode.ScanItems2:
-						// Recent visits are a synthesised bookmark query for visits within the
-						// last search_recent hours. It then runs through the normal keyword path.
-						inPar.keyword = $"訪問>{DateTime.Now.AddHours(-PrefTool.search_recent).ToString("yyyy/MM/dd HH:mm:ss")} what アイテム";
+						// Recent visits are a synthesised bookmark query for visits on or after the
+						// day search_recent hours ago. It then runs through the normal keyword path.
+						inPar.keyword = $"訪問>={DateTime.Now.AddHours(-PrefTool.search_recent).ToString("yyyy/MM/dd")} what アイテム";
 
 						goto case SearchMode.ScanItems1;
 

@@ -1,5 +1,9 @@
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Windows.Forms;
+using Sgry.Azuki.WinForms;
 using Xunit;
 
 namespace iCBM3.Tests
@@ -34,6 +38,104 @@ namespace iCBM3.Tests
 			PrefTool.bookmarks.Add(bf);
 			Assert.Equal(0, FavReader.LoadFav(null).Result.Item3);
 			Assert.Equal(-3, bf.sorter);
+			}
+
+		// The editor panel's find previous (Shift+F3) from the caret at the end of the text, where
+		// it sits after an item is shown, finds the last match.
+		[Fact]
+		public void EditorFindPrevFromTheEndFindsTheWord()
+			{
+			AppearanceTool.Setup();
+			ImageList32.Setup(DefaultsTests.LoadIconList());
+			using (InfoEditorPanelClass panel = new InfoEditorPanelClass())
+				{
+				string err = null;
+				panel.DispError += (m) => err = m;
+				panel.SetAutoFocus += (b) => { };
+				panel.Display(EditorInputs.Config, "ab ab");
+				AzukiControl azc = (AzukiControl)Private(panel, "azc");
+				azc.Document.SetSelection(5, 5);
+				((ToolStripImageCombo)Private(panel, "SearchBox")).Text = "ab";
+				panel.GetType().GetMethod("FindPrev", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, null);
+				Assert.Null(err);
+				azc.Document.GetSelection(out int begin, out int end);
+				Assert.Equal(3, System.Math.Min(begin, end));
+				}
+			}
+
+		// The search bar's "here" stands for the last selected folder after "where", "where hit",
+		// "where flat" and "where top" alike.
+		[Fact]
+		public void SearchBarHereAfterWhereTopIsTheSelectedFolder()
+			{
+			ImageList32.Setup(DefaultsTests.LoadIconList());
+			File.Copy(PrefTool.GetDefaultPath("Menu_Search.XML"), PrefTool.GetUserPath("Menu_Search.XML"));
+			FavNode root = PrefTool.Root = new FavNode();
+			root.AddFolder("scrap").AddFolder("FolderA").AddItem("Item Uno", "http://127.0.0.1/one.html");
+			PrefTool.selected_last = FavTool.CreateFolderPath(root);
+			using (SearchBarClass bar = new SearchBarClass())
+				{
+				string err = null;
+				FavNode found = null;
+				bar.DispError += (m) => err = m;
+				SearchTool.DispError += (m) => err = m;
+				bar.SelectTree += (n, hot) => found = n;
+				bar.CurrentItems += () => null;
+				bar.SetAutoFocus += (b) => { };
+				bar.Setup();
+				bar.Keyword.Text = "Uno where top here";
+				bar.GetType().GetMethod("Search", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null).Invoke(bar, new object[] { false });
+				Assert.True(found != null, err);
+				Assert.Equal(new[] { "Item Uno" }, found.child.Select(n => n.title));
+				}
+			}
+
+		// 列挙 > 最近訪問した項目 lists an item visited a moment ago.
+		[Fact]
+		public void RecentVisitsListTodaysVisit()
+			{
+			FavNode root = PrefTool.Root = new FavNode();
+			FavNode item = root.AddFolder("scrap").AddItem("Item Uno", "http://127.0.0.1/one.html");
+			item.visited = System.DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss");
+			string err = null;
+			SearchTool.DispError += (m) => err = m;
+			FavNode found = SearchTool.Start(new SearchParameter(CommandType.RecentVisitItems));
+			Assert.True(found != null, err);
+			Assert.Equal(new[] { "Item Uno" }, found.child.Select(n => n.title));
+			}
+
+		// The check time button sets lastcheck one cycle before the chosen time; a negative %cycle
+		// counts as its length, as every other reader of the span takes it.
+		[Fact]
+		public void AdjustCheckTimeTakesTheLengthOfANegativeCycle()
+			{
+			foreach (string name in new[] { "Menu_FolderTree.XML", "Menu_ItemList.XML", "Menu_TagCloud.XML", "Menu_Search.XML" })
+				File.Copy(PrefTool.GetDefaultPath(name), PrefTool.GetUserPath(name));
+			MainWindow win = new MainWindow(null);
+			try
+				{
+				FavNode node = new FavNode().AddItem("Item Uno", "%cycle[-2h]", "http://127.0.0.1/one.html");
+				node.hash = "X";
+				((ItemListClass)Private(win, "ItemList")).NowNode = node;
+				typeof(MainWindow).GetMethod("AdjustCheckTime", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(win, null);
+				System.DateTime time = ((InfoPanelClass)Private(win, "InfoPanel")).Cloud.NextTime;
+				Assert.Equal(time.AddHours(-2).ToString("yyyy/MM/dd HH:mm:ss"), node.lastcheck);
+				}
+			finally
+				{
+				// The window hooks the static tools' events and starts the check timer; the
+				// tests after this one start without them.
+				win.Dispose();
+				SoxTool.StopTimer();
+				foreach (System.Type t in typeof(MainWindow).Assembly.GetTypes())
+					foreach (EventInfo e in t.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+						t.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
+				}
+			}
+
+		static object Private(object owner, string name)
+			{
+			return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 			}
 		}
 	}
