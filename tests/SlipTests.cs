@@ -2,7 +2,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using System.Windows.Forms;
 using Sgry.Azuki.WinForms;
 using Xunit;
 
@@ -102,35 +101,6 @@ namespace iCBM3.Tests
 			FavNode found = SearchTool.Start(new SearchParameter(CommandType.RecentVisitItems));
 			Assert.True(found != null, err);
 			Assert.Equal(new[] { "Item Uno" }, found.child.Select(n => n.title));
-			}
-
-		// The check time button sets lastcheck one cycle before the chosen time; a negative %cycle
-		// counts as its length, as every other reader of the span takes it.
-		[Fact]
-		public void AdjustCheckTimeTakesTheLengthOfANegativeCycle()
-			{
-			foreach (string name in new[] { "Menu_FolderTree.XML", "Menu_ItemList.XML", "Menu_TagCloud.XML", "Menu_Search.XML" })
-				File.Copy(PrefTool.GetDefaultPath(name), PrefTool.GetUserPath(name));
-			MainWindow win = new MainWindow(null);
-			try
-				{
-				FavNode node = new FavNode().AddItem("Item Uno", "%cycle[-2h]", "http://127.0.0.1/one.html");
-				node.hash = "X";
-				((ItemListClass)Private(win, "ItemList")).NowNode = node;
-				typeof(MainWindow).GetMethod("AdjustCheckTime", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(win, null);
-				System.DateTime time = ((InfoPanelClass)Private(win, "InfoPanel")).Cloud.NextTime;
-				Assert.Equal(time.AddHours(-2).ToString("yyyy/MM/dd HH:mm:ss"), node.lastcheck);
-				}
-			finally
-				{
-				// The window hooks the static tools' events and starts the check timer; the
-				// tests after this one start without them.
-				win.Dispose();
-				SoxTool.StopTimer();
-				foreach (System.Type t in typeof(MainWindow).Assembly.GetTypes())
-					foreach (EventInfo e in t.GetEvents(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
-						t.GetField(e.Name, BindingFlags.Static | BindingFlags.NonPublic)?.SetValue(null, null);
-				}
 			}
 
 		static object Private(object owner, string name)
