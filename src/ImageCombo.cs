@@ -19,7 +19,7 @@ namespace iCBM3
 		/// <summary>
 		/// The wheel is marked handled so scrolling over the box never changes the selection.
 		/// </summary>
-		protected override void OnMouseWheel(MouseEventArgs e) {((HandledMouseEventArgs)e).Handled = true;}
+		protected override void OnMouseWheel(MouseEventArgs e) {if (e is HandledMouseEventArgs h) h.Handled = true;}
 
 		protected override void OnDrawItem(DrawItemEventArgs e) {
 			int img_x, str_x;
