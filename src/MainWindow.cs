@@ -21,6 +21,7 @@ namespace iCBM3
 	    private bool enableEvent;					//!< コマンド再開フラグ
 	    private bool enableAutoFocus;				//!< オートフォーカス再開フラグ
 	    private FormWindowState preWindowState;	//!< 直前のウィンドウ状態
+	    private bool restoring;					//!< RestoreWindow 実行中フラグ
 	    private EventHandler commandEvent;	//!< コマンド集積イベントハンドラ
 	    private string activeTag;					//!< タグメニュー対象タグ
 	    private DisplayHistory history;
@@ -607,7 +608,9 @@ namespace iCBM3
 	    {
 	        switch (this.WindowState)
 	        {
-	            case FormWindowState.Minimized:
+	            // Under Mono, Show() in RestoreWindow raises Resize while still Minimized; that one
+	            // must not hide the window again, so it falls to default.
+	            case FormWindowState.Minimized when !restoring:
 	                // 小さくされた
 	            	CommandStatus.Stop();
 	                ShowNotifyIcon();
@@ -640,8 +643,10 @@ namespace iCBM3
 	    {
             if (WindowState == FormWindowState.Minimized) {
                 HideNotifyIcon();
+                restoring = true;
                 Show();
                 WindowState = preWindowState;
+                restoring = false;
                 // News resumes only when no update check is running.
                 if (!SoxTool.IsBusy)
                 	CommandStatus.QuickStart();
