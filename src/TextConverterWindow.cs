@@ -106,6 +106,8 @@ namespace iCBM3 {
 			nowListItem = null;
 			nowSingleParameter = null;
 			nowBatchParameter = null;
+			// No rule is current yet, so the editor fields start disabled.
+			EnableControls(false);
 			mRect = rect;
 
 			// Fills LV1 and takes the undo snapshot before the window is shown.
