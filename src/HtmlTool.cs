@@ -42,7 +42,7 @@ namespace iCBM3
 
 		public static void SetupSnapShotBrowserParameters()
 		{
-			snapShotBrowser.SetupParameters(
+			snapShotBrowser?.SetupParameters(
 				PrefTool.GetDefinedInteger("snapshot_browser_width"),
 				PrefTool.GetDefinedInteger("snapshot_browser_height"),
 				PrefTool.GetDefinedInteger("snapshot_browser_timeout"),
