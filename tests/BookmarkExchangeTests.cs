@@ -83,7 +83,6 @@ namespace iCBM3.Tests
 			{
 			TestStart.Fresh();
 			FavReader.Setup();
-			PrefTool.Root = new FavNode();
 			string path = PrefTool.GetUserPath("bookmarks.html");
 			File.WriteAllText(path, "<!DOCTYPE NETSCAPE-Bookmark-file-1>\n<DL><p>\n"
 				+ "    <DT><H3 ADD_DATE=\"1\">First</H3>\n    <DD>first note\n    <DL><p>\n"

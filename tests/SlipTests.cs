@@ -89,7 +89,7 @@ namespace iCBM3.Tests
 				}
 			}
 
-		// 列挙 > 最近訪問した項目 lists an item visited a moment ago.
+		// 履歴 > 最近訪問した項目 lists an item visited a moment ago.
 		[Fact]
 		public void RecentVisitsListTodaysVisit()
 			{
