@@ -235,7 +235,7 @@ namespace iCBM3
                     }
                 }
             }
-            else if (inItem.GetType() == typeof(ToolStripMenuItem))
+            else if (inItem is ToolStripMenuItem)
             {
                 ToolStripMenuItem item = (ToolStripMenuItem)inItem;
                 if (item.HasDropDownItems)

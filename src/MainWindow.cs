@@ -22,6 +22,7 @@ namespace iCBM3
 	    private bool enableAutoFocus;				//!< オートフォーカス再開フラグ
 	    private FormWindowState preWindowState;	//!< 直前のウィンドウ状態
 	    private bool restoring;					//!< RestoreWindow 実行中フラグ
+	    private bool resumeNews;					//!< 復帰後にニュースを再開するフラグ
 	    private EventHandler commandEvent;	//!< コマンド集積イベントハンドラ
 	    private string activeTag;					//!< タグメニュー対象タグ
 	    private DisplayHistory history;
@@ -629,6 +630,25 @@ namespace iCBM3
 	        // preWindowState remembers Normal or Maximized, so RestoreWindow can return to it; the
 	        // Minimized case returns early and does not overwrite it.
 	        preWindowState = WindowState;
+	        ResumeNews();
+	    }
+
+	    //! ウィンドウがアクティブになった
+	    protected override void OnActivated(EventArgs e)
+	    {
+	    	base.OnActivated(e);
+	    	// Under Mono no Resize reports the restored state; it reads Normal once activated.
+	    	if (WindowState != FormWindowState.Minimized)
+	    		ResumeNews();
+	    }
+
+	    //! 復帰後に一度だけニュースを再開する
+	    private void ResumeNews()
+	    {
+	    	if (resumeNews) {
+	    		resumeNews = false;
+	    		CommandStatus.QuickStart();
+	    	}
 	    }
 
 	    //! ウィンドウの位置が変更された
@@ -644,12 +664,12 @@ namespace iCBM3
             if (WindowState == FormWindowState.Minimized) {
                 HideNotifyIcon();
                 restoring = true;
+                // News resumes only when no update check is running, once the window no longer
+                // reads Minimized (ResumeNews).
+                resumeNews = !SoxTool.IsBusy;
                 Show();
                 WindowState = preWindowState;
                 restoring = false;
-                // News resumes only when no update check is running.
-                if (!SoxTool.IsBusy)
-                	CommandStatus.QuickStart();
             }
 	    	WinAPI.ForceActivateWindow(this);
 	    }
@@ -846,7 +866,7 @@ namespace iCBM3
             if (inItem.GetType() == typeof(ToolStripItemCollection)) {
                 foreach (ToolStripItem item in ((ToolStripItemCollection)inItem))
                     EnableMenuItems(item, b);
-            } else if (inItem.GetType() == typeof(ToolStripMenuItem)) {
+            } else if (inItem is ToolStripMenuItem) {
                 ToolStripMenuItem mi = (ToolStripMenuItem)inItem;
                 // Parent menu items are never disabled themselves; only their leaf items are, so a
                 // submenu can always be opened.

@@ -241,7 +241,7 @@ namespace iCBM3
                     case CommandType.TextConverter: shortKeys = Keys.Control | Keys.Shift | Keys.E; break;
                     case CommandType.Unread: icon = IconType.Unread; shortKeys = Keys.Control | Keys.U; break;
                 }
-                item = new ToolStripMenuItem();
+                item = new ContextMenuItem();
                 item.Text = Constants.GetMenuTitle(inType);
                 if (shortcut)
                 {
@@ -304,13 +304,34 @@ namespace iCBM3
         /// </summary>
         private static ToolStripMenuItem NewMenuItem(String inText, Image inIcon, Keys inKey, object inType, EventHandler inHandler)
         {
-            ToolStripMenuItem item = new ToolStripMenuItem();
+            ToolStripMenuItem item = new ContextMenuItem();
             item.Text = inText;
             item.Image = inIcon;
             item.ShortcutKeys = inKey;
             item.Tag = inType;
             if (inHandler != null) item.Click += inHandler;
             return item;
+        }
+
+        /// <summary>
+        /// An item of a context menu takes its shortcut key only while the control holding that
+        /// menu, or a control inside it, has the focus, as Windows Forms does on Windows. Mono
+        /// offers the key to every menu item first. Items of other strips keep their keys.
+        /// </summary>
+        private class ContextMenuItem : ToolStripMenuItem
+        {
+            protected override bool ProcessCmdKey(ref Message m, Keys keyData)
+            {
+                ToolStripItem top = this;
+                while (top.OwnerItem != null) top = top.OwnerItem;
+                if (top.Owner is ContextMenuStrip menu)
+                {
+                    Control c = Control.FromChildHandle(m.HWnd);
+                    while (c != null && c.ContextMenuStrip != menu) c = c.Parent;
+                    if (c == null) return false;
+                }
+                return base.ProcessCmdKey(ref m, keyData);
+            }
         }
 
         public static ToolStripSeparator NewSeperator()

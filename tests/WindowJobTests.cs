@@ -8,7 +8,8 @@ using Xunit;
 
 namespace iCBM3.Tests
 {
-	// Faults that using the main window brought up: bookmark search, preferences, editor sets.
+	// Faults that using the main window brought up: bookmark search, preferences, editor sets,
+	// context menu keys.
 	public class WindowJobTests
 	{
 		// MainWindow: SearchBar.Search -> SearchTool.Start. A search with no where clause takes
@@ -53,6 +54,29 @@ namespace iCBM3.Tests
 			azc.ColorScheme.GetColor(CharClass.ElementName, out Color fore, out Color back);
 			Assert.False(fore.IsEmpty);
 			Assert.NotEqual(xml.fg_text.ToArgb(), fore.ToArgb());
+		}
+
+		// MenuTool's context menu items (tree, list, editor): a shortcut key acts only while the
+		// control holding the menu has the focus, else the key goes on to the focused control.
+		[Fact]
+		public void ContextMenuShortcutActsOnlyForItsOwnControl()
+		{
+			TestStart.Fresh();
+			int clicks = 0;
+			using (Form form = new Form())
+			{
+				TextBox owner = new TextBox(), other = new TextBox();
+				form.Controls.AddRange(new Control[] { owner, other });
+				owner.ContextMenuStrip = new ContextMenuStrip();
+				owner.ContextMenuStrip.Items.Add(MenuTool.NewMenuItem("削除", -1, Keys.Delete, null, (o, e) => clicks++));
+				form.Show();
+				Message key = Message.Create(other.Handle, 0x100, (System.IntPtr)Keys.Delete, System.IntPtr.Zero);
+				other.PreProcessMessage(ref key);
+				Assert.Equal(0, clicks);
+				key.HWnd = owner.Handle;
+				owner.PreProcessMessage(ref key);
+				Assert.Equal(1, clicks);
+			}
 		}
 	}
 }
