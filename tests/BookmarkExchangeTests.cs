@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -10,11 +9,6 @@ namespace iCBM3.Tests
 	[Collection("SoxTool")]
 	public class BookmarkExchangeTests
 		{
-		static string TempDir()
-			{
-			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-exchange-" + Guid.NewGuid().ToString("N"))).FullName;
-			}
-
 		// A Chrome file exported from the shipped template is read back by FavReader, whose reader
 		// needs date_added on every folder, the roots included.
 		[Fact]
@@ -63,12 +57,12 @@ namespace iCBM3.Tests
 		[Fact]
 		public void BrowserIsKeptWhereTheSystemHasNoFavoritesFolder()
 			{
-			string dir = TempDir();
+			string dir = TestStart.TempDir();
 			typeof(PrefTool).GetField("path_dir_script", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, dir);
 			PrefTool.path_sys_favorites = "";
 			PrefTool.path_sys_localdata = PrefTool.path_sys_appdata = Path.Combine(dir, "data");
 			PrefTool.path_sys_program = PrefTool.path_sys_program64 = Path.Combine(dir, "Program Files");
-			string exe = Path.Combine(TempDir(), "browser");
+			string exe = Path.Combine(TestStart.TempDir(), "browser");
 			File.WriteAllText(exe, "");
 			BrowserFile browser = new BrowserFile(BrowserType.Unknown, true, "browser", exe, "");
 			Assert.Equal(exe, browser.FullPath);

@@ -15,9 +15,7 @@ namespace iCBM3.Tests
 	{
 		static string TempFile(string name)
 		{
-			string dir = Path.Combine(Path.GetTempPath(), "iCBM3-helper-tests-" + Guid.NewGuid().ToString("N"));
-			Directory.CreateDirectory(dir);
-			return Path.Combine(dir, name);
+			return Path.Combine(TestStart.TempDir(), name);
 		}
 
 		// An editor set written the way AppearanceTool.Save writes it (with a comment a user added)
@@ -109,7 +107,7 @@ namespace iCBM3.Tests
 				try
 				{
 					// Under Mono the running instance is known by its process id (see FindProcess).
-					IntPtr target = (Type.GetType("Mono.Runtime") != null) ? (IntPtr)Process.GetCurrentProcess().Id : win.Handle;
+					IntPtr target = WinAPI.IsMono ? (IntPtr)Process.GetCurrentProcess().Id : win.Handle;
 					CommandArgData cad = new CommandArgData();
 					cad.type = DropType.feed;
 					cad.title = "A";

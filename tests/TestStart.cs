@@ -16,7 +16,7 @@ namespace iCBM3.Tests
 			{
 			Constants.Setup();
 			string root = AppDomain.CurrentDomain.BaseDirectory;
-			PrefTool.path_dir_user = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-test-" + Guid.NewGuid().ToString("N"))).FullName;
+			PrefTool.path_dir_user = TempDir();
 			PrefTool.path_file_errlog = PrefTool.GetUserPath("ErrorLog.txt");
 			SetFolder("path_file_pref", PrefTool.GetUserPath("iCBM3.XML"));
 			SetFolder("path_dir_default", Path.Combine(root, "default"));
@@ -34,6 +34,12 @@ namespace iCBM3.Tests
 			PrefTool.config_replace = "";
 			PrefTool.Scrap = PrefTool.Trash = null;
 			Assert.True(LoadPref(PrefTool.GetDefaultPath("default_iCBM3.XML")));
+			}
+
+		// A new empty folder of its own under the temp folder.
+		public static string TempDir()
+			{
+			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-test-" + Guid.NewGuid().ToString("N"))).FullName;
 			}
 
 		static void SetFolder(string name, string path)

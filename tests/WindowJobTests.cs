@@ -61,7 +61,6 @@ namespace iCBM3.Tests
 		[Fact]
 		public void ContextMenuShortcutActsOnlyForItsOwnControl()
 		{
-			TestStart.Fresh();
 			int clicks = 0;
 			using (Form form = new Form())
 			{
