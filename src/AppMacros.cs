@@ -1,6 +1,7 @@
 using System;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Globalization;
 
 namespace iCBM3
 {
@@ -22,7 +23,7 @@ namespace iCBM3
         /// Splits a tag list on ";" not preceded by a backslash; the last tag may end at the end of
         /// the text without a separator.
         /// </summary>
-        private static Regex rex_tags  = new Regex(@"(.+?)(?<!\\)(;|$)");
+        private static Regex rex_tags  = new Regex(@"(.*?)(?<!\\)(;|$)");
         private static Regex rex_escape = new Regex(@"([\[\]=/;])");
         private static Regex rex_escapeA = new Regex(@"(type|keyword|path|tree|url|xml)(=)", options);
         private static Regex rex_unescape = new Regex(@"\\([\[\]=/;%])");
@@ -417,7 +418,7 @@ namespace iCBM3
 			{
 				// rex_span also matches runs such as "1.2.3" that fail to parse; those are skipped
 				// without error.
-				if (Double.TryParse(m.Value, out p))
+				if (Double.TryParse(m.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out p))
 				{
 					// A number at the very end of the text counts as hours; any other unit letter
 					// skips the number entirely. Example: "1d12h30m" gives 24 + 12 + 0.5 = 36.5.
