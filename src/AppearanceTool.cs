@@ -290,7 +290,7 @@ namespace iCBM3
                     //--------------------------------------
                     // 情報区
                     //--------------------------------------
-                    if ((e2 = eAppe["InfoBox"]["Title"]) != null) {
+                    if ((e2 = eAppe["InfoBox"]?["Title"]) != null) {
                         if ((e = e2["font"]) != null) {
                             XmlTool.GetString(ref info_title_font_name, "name", e);
                             XmlTool.GetSingle(ref info_title_font_size, "size", e);
@@ -301,7 +301,7 @@ namespace iCBM3
                             XmlTool.GetInt32(ref info_title_height_min, "min", e);
                         }
                     }
-                    if ((e2 = eAppe["InfoBox"]["TagCloud"]) != null) {
+                    if ((e2 = eAppe["InfoBox"]?["TagCloud"]) != null) {
                         if ((e = e2["background"]) != null) {
                             XmlTool.GetColor(ref info_cloud_bg1, "color1", e);
                             XmlTool.GetColor(ref info_cloud_bg2, "color2", e);
@@ -318,13 +318,13 @@ namespace iCBM3
 					//--------------------------------------
 					// 情報区
 					//--------------------------------------
-					if ((e2 = eAppe["InfoBox"]["Editor"]) != null) {
+					if ((e2 = eAppe["InfoBox"]?["Editor"]) != null) {
 						// The check flag is passed through. On the unchecked merge pass, sets
 						// already loaded can be kept when they carry a higher version.
 						if ((e = e2["sets"]) != null) Load(e, info_editor_sets, check);
 					}
 					string tCode;
-					if ((e = eAppe["InfoBox"]["Browser"]) != null) {
+					if ((e = eAppe["InfoBox"]?["Browser"]) != null) {
                         if ((e2 = e["webview2"]) != null) {
 						    tCode = "";
 						    // A missing colorScheme attribute, or a value that is not a
@@ -429,7 +429,7 @@ namespace iCBM3
                     //--------------------------------------
                     // 共通内容
                     //--------------------------------------
-                    if ((e = eAppe["Commons"]["font"]) != null) { // <font>要素
+                    if ((e = eAppe["Commons"]?["font"]) != null) { // <font>要素
 						// The name attribute is a packed list of candidate families. The first one
 						// installed on this machine becomes commons_fname2. commons_fname keeps
 						// the whole list so that Save writes the list back unchanged.
