@@ -131,7 +131,17 @@ namespace iCBM3 {
 		/// <summary>ツールバーのボタンを起動オプションに従って配置し直し</summary>
 		public void SetupToolBar(System.EventHandler menuEvent, DisplayHistory inHist) {
 			// 項目を置き換える用なので置き換え前に内容を空にする。
+			ToolStripItem[] oldItems = new ToolStripItem[Items.Count];
+			Items.CopyTo(oldItems, 0);
 			Items.Clear();
+			foreach (ToolStripItem oldItem in oldItems) {
+				// The history button belongs to DisplayHistory and is reused.
+				if (oldItem == inHist.MenuButton) continue;
+				ToolStripDropDownItem oldDrop = oldItem as ToolStripDropDownItem;
+				// The layout menu stays reachable through LayoutMenuItems.
+				if (oldDrop != null && oldDrop.HasDropDownItems && oldDrop.DropDownItems != LayoutMenuItems) oldDrop.DropDown.Dispose();
+				oldItem.Dispose();
+			}
 			ToolStripItem item;
 			ToolStripDropDownButton db;
 			List<ToolStripItem> items = new List<ToolStripItem>();
