@@ -109,10 +109,27 @@ namespace iCBM3 {
                         COUNTER_LBL.ForeColor = AppearanceTool.status_fg;
                         // The three fonts are derived from one base font so that the read states
                         // differ only in style. They are null until this method runs.
+                        Font oldN = nFont, oldB = bFont, oldI = iFont;
+                        Font oldT = oldN != null ? tooltip.Font : null;
                         nFont = new Font(AppearanceTool.GetFontName(AppearanceTool.status_font_name), AppearanceTool.GetFontSize(AppearanceTool.status_font_size));
                         bFont = new Font(nFont, FontStyle.Bold);
                         iFont = new Font(nFont, FontStyle.Bold | FontStyle.Italic);
                         tooltip.Font = new Font(AppearanceTool.GetFontName(AppearanceTool.tooltip_font_name), AppearanceTool.GetFontSize(AppearanceTool.tooltip_font_size));
+                        if(oldN != null) {
+                                if(NEWS_LBL.Font == oldB) {
+                                        NEWS_LBL.Font = bFont;
+                                } else if(NEWS_LBL.Font == oldI) {
+                                        NEWS_LBL.Font = iFont;
+                                } else if(NEWS_LBL.Font == oldN) {
+                                        NEWS_LBL.Font = nFont;
+                                }
+                                oldN.Dispose();
+                                oldB.Dispose();
+                                oldI.Dispose();
+                                if(oldT != null) {
+                                        oldT.Dispose();
+                                }
+                        }
                 }
 
                 public void SetupNewsMenu() {
@@ -721,6 +738,10 @@ namespace iCBM3 {
                 protected override void Dispose(bool disposing) {
                         if(disposing && (components != null)) {
                                 components.Dispose();
+                        }
+                        if(disposing && timer != null) {
+                                stop = true;
+                                timer.Dispose();
                         }
                         base.Dispose(disposing);
                 }
