@@ -392,7 +392,7 @@ namespace iCBM3
 			}
 			else
 			{
-				favNode = Database.database.Find((FavNode theNode) => inNode.url == theNode.url);
+				favNode = Database.database.Find((FavNode theNode) => theNode.type == FavType.Item && inNode.url == theNode.url);
 			}
 			return favNode;
 		}
