@@ -100,6 +100,7 @@ namespace iCBM3 {
                 break;
             case FavType.Memo:
             case FavType.Seperator:
+                ic1.Items.Add(NewImageComboItem(inType));
                 break;
             }
             ic1.SelectedIndex = 0;
@@ -508,6 +509,7 @@ namespace iCBM3 {
 
         private void OnMacroClick(object sender, EventArgs e) {
             ContextMenuStrip menu = new ContextMenuStrip();
+            menu.Closed += (s, ev) => BeginInvoke(new Action(menu.Dispose));
             MenuTool.SetupMacroMenu(menu.Items, SelectedFavType, this);
             menu.Show(lb, new Point(lb.Width, 0));
         }
