@@ -189,6 +189,8 @@ namespace iCBM3
 							// The hotspot is the cursor's position relative to the bitmap, so the
 							// image stays where it was grabbed.
 							if (DragTool.ImageList_BeginDrag(DragTool.DragImageList.Handle, 0, curPos.X - bounds.X, curPos.Y - bounds.Y)) {
+								// The list's handle, made above, holds its own copy by now.
+								bitmap.Dispose();
 								DoDragDrop(hotNodes, effect);
 								// EndDrag runs only after DoDragDrop returns, which blocks until
 								// the drop or cancel finishes.
@@ -553,8 +555,9 @@ namespace iCBM3
 			try {
 				this.enableSelect = false;
 				if (inNode != null) {
-					// A removed folder is ignored and enableSelect stays false.
+					// A removed folder is ignored.
 					if (inNode.RemovedFolder) {
+						this.enableSelect = true;
 						return;
 					}
 					//検索項目は実在しないので、表示も展開もしない
@@ -566,11 +569,11 @@ namespace iCBM3
 						CommandType type = (search != null) ? search.Command : CommandType.SearchTagByUser;
 						if (type == CommandType.SearchTagByList || type == CommandType.SearchTagByUser) {
 							// Reached for a null store too, since the default command is
-							// SearchTagByUser, and then search.Command is read on null.
-							if (search.Command == CommandType.SearchTagByList) {
+							// SearchTagByUser; there is then no search to update.
+							if (type == CommandType.SearchTagByList) {
 								this.FocusTag(search.keyword);
 							}
-							else {
+							else if (search != null) {
 								search.method = CommandType.SearchTagByList;
 							}
 							ChangeTab(1);
