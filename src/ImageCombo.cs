@@ -63,6 +63,7 @@ namespace iCBM3
 			if ( DropDownStyle == ComboBoxStyle.DropDown ) {
 				tooltip.Hide(this);
 			}
+			base.OnDropDownClosed(e);
 		}
 	}
 }
