@@ -349,7 +349,9 @@ public class InfoBrowserPanelClass : UserControl
 	{
 		// Only contextmenu carries extra fields. For "contextmenu,120,45", ary[1] is "120" and
 		// ary[2] is "45".
-		string[] ary = e.TryGetWebMessageAsString().Split (',');
+		string msg;
+		try { msg = e.TryGetWebMessageAsString (); } catch (ArgumentException) { return; }
+		string[] ary = msg.Split (',');
 		switch (ary [0])
 		{
 			// EnableAll lets the host re-check which commands are enabled whenever focus enters or
@@ -365,7 +367,10 @@ public class InfoBrowserPanelClass : UserControl
 				break;
 			case "mouseup": SetAutoFocus (true); break;
 			case "mouseenter": DoFocus (); break;
-			case "contextmenu": ShowBrowserMenuAsync (int.Parse (ary [1]), int.Parse (ary [2])); break;
+			case "contextmenu":
+				int x, y;
+				if (ary.Length > 2 && int.TryParse (ary [1], out x) && int.TryParse (ary [2], out y)) { ShowBrowserMenuAsync (x, y); }
+				break;
 		}
 	}
 
@@ -411,7 +416,7 @@ public class InfoBrowserPanelClass : UserControl
 
 	private async Task<string> GetSelectedTextAsync ()
 	{
-		return TextTool.RemoveQuote (await browser.CoreWebView2.ExecuteScriptAsync ("document.getSelection().toString();"));
+		return TextTool.RemoveQuote (Regex.Unescape (await browser.CoreWebView2.ExecuteScriptAsync ("document.getSelection().toString();")));
 	}
 
 	private async Task DispSourceAsync ()
