@@ -164,6 +164,10 @@ namespace iCBM3
 			// vanish and the tags are rebuilt below anyway.
 			if(a_entry_diff)
 			{
+				for (int i = Controls.Count - 1; i >= 0; i--)
+				{
+					if (Controls[i].Tag != null) Controls[i].Dispose();
+				}
 				Controls.Clear();
 			}
 			else if(a_tags_diff)
@@ -176,7 +180,9 @@ namespace iCBM3
 				{
 					if(Controls[cnt].Tag != null)
 					{
+						Control a_removed = Controls[cnt];
 						Controls.RemoveAt(cnt);
+						a_removed.Dispose();
 					}
 					else
 					{
