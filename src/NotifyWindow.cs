@@ -190,6 +190,16 @@ namespace iCBM3
 		}
 		protected override void Dispose(bool disposing)
 		{
+			if (disposing)
+			{
+				DisposeTimer();
+				if (NormalFont != null)
+					NormalFont.Dispose();
+				if (BoldFont != null)
+					BoldFont.Dispose();
+				BrowserMenu.Dispose();
+				StringFormat.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 
@@ -205,6 +215,10 @@ namespace iCBM3
 			if (NewPage())
 			{
 				DisplayTime = PrefTool.notify_disp_time * 1000;
+				if (NormalFont != null)
+					NormalFont.Dispose();
+				if (BoldFont != null)
+					BoldFont.Dispose();
 				NormalFont = new Font(AppearanceTool.GetFontName(AppearanceTool.notify_font_name), AppearanceTool.GetFontSize(AppearanceTool.notify_font_size));
 				BoldFont = new Font(NormalFont, FontStyle.Bold);
 				FavTool.SetupBrowserMenu(BrowserMenu, new EventHandler(OnBrowserMenuClick), true, true);
@@ -354,17 +368,22 @@ namespace iCBM3
 						// Only this path drops the pages and the timer; GoBack and GoForward keep
 						// them and rebuild the next page.
 						case NotifyDataType.Close:
-							if (dataList != null)
-							{
-								dataList.Clear();
-								dataList = null;
-							}
-							if (pageList != null)
-							{
-								pageList.Clear();
-								pageList = null;
-							}
-							DisposeTimer();
+							Invoke(new MethodInvoker(
+								delegate
+								{
+									if (dataList != null)
+									{
+										dataList.Clear();
+										dataList = null;
+									}
+									if (pageList != null)
+									{
+										pageList.Clear();
+										pageList = null;
+									}
+									DisposeTimer();
+								}
+							));
 							break;
 
 						case NotifyDataType.GoBack:
