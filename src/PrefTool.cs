@@ -338,26 +338,22 @@ namespace iCBM3
 				}
 			// An index outside the list, or a browser that is inactive or missing, falls back to
 			// the first browser that is active and installed. If there is none, the index is -1.
-			if (launch_browser_default >= 0
-			&& launch_browser_default < browsers.Count)
+			if (launch_browser_default < 0
+			|| launch_browser_default >= browsers.Count
+			|| !browsers[launch_browser_default].Active
+			|| !browsers[launch_browser_default].Exists)
 				{
-				BrowserFile br = browsers[launch_browser_default];
-				if (!br.Active || !br.Exists)
+				launch_browser_default = -1;
+				for (int i = 0; i < browsers.Count; i++)
 					{
-					launch_browser_default = -1;
-					for (int i = 0; i < browsers.Count; i++)
+					BrowserFile br = browsers[i];
+					if (br.Active && br.Exists)
 						{
-						br = browsers[i];
-						if (br.Active && br.Exists)
-							{
-							launch_browser_default = i;
-							break;
-							}
+						launch_browser_default = i;
+						break;
 						}
 					}
 				}
-			else
-				launch_browser_default = -1;
 
 			if (backup_enable)
 				SetNextBackupTime();//20110328
@@ -1301,12 +1297,12 @@ namespace iCBM3
 			defines_dic.Clear();
 			// Lines whose key contains non-word characters, or whose value is empty, are skipped
 			// silently.
-			Regex regex = new Regex(@"^(\w+)\s*=\s*(.+?)$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
+			Regex regex = new Regex(@"^(\w+)[^\S\r\n]*=[^\S\r\n]*(.+?)$", RegexOptions.IgnoreCase | RegexOptions.Multiline);
 			// Multiline makes ^ and $ match at each line, so every "key = value" line becomes one
 			// entry. Value lines with CR endings keep the CR until Trim removes it. A key that
-			// appears twice makes Dictionary.Add throw.
+			// appears twice keeps its last value.
 			for (Match match = regex.Match(defines_str); match.Success; match = match.NextMatch())
-				defines_dic.Add(match.Groups[1].Value, match.Groups[2].Value.Trim());
+				defines_dic[match.Groups[1].Value] = match.Groups[2].Value.Trim();
 			}
 
 		// 置換文字自由変数の値を文字列で返す
@@ -1345,9 +1341,8 @@ namespace iCBM3
 		public static string GetDefinedPath(string key)
 			{
 			string att = "";
-			// GetDefinedString never returns null, so this always joins with the JSON folder. A
-			// missing key therefore yields the JSON folder path itself, not an empty string.
-			if ((att = GetDefinedString(key)) != null)
+			// A set value is joined with the JSON folder. A missing key yields an empty string.
+			if ((att = GetDefinedString(key)) != "")
 				att = Path.Combine(path_dir_jsons, att);
 			return att;
 			}
