@@ -631,7 +631,7 @@ namespace iCBM3 {
 
 		//	notify
 
-		if ((PrefTool.news_permit != nc61.Text) || (PrefTool.news_expire != (int)num64.Value))
+		if ((PrefTool.news_permit != nc61.Text) || (PrefTool.news_expire != (double)num64.Value))
 			Edit(PrefEdit.NewsCondition);
 
 		// Only turning backup on or changing its cycle counts; turning it off does not.
