@@ -90,7 +90,19 @@ namespace iCBM3 {
 		///	<para>All clean up any resources being used.</para>
 		///	</summary>
 		protected override void Dispose(bool disposing) {
+			Font	goFont = null,	eFont = null;
+			if (disposing) {
+				if (go1 != null) goFont = go1.Font;
+				if (e10 != null) eFont = e10.Font;
+			}
 			base.Dispose(disposing);
+			if (disposing) {
+				if (addBookmarkMenu != null) addBookmarkMenu.Dispose();
+				if (bFont != null) bFont.Dispose();
+				if (nFont != null) nFont.Dispose();
+				if (goFont != null) goFont.Dispose();
+				if (eFont != null) eFont.Dispose();
+			}
 		}
 	}
 }
