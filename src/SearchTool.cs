@@ -1254,7 +1254,7 @@ RegexTool.prev_options = PrefTool.GetDefinedString("search_implicit_options");
 				{
 					// Table rows are stored as "id=value", so the value starts one character after
 					// the id.
-					if (row.StartsWith(inID)) return row.Substring(inID.Length + 1);
+					if (row.StartsWith(inID + "=")) return row.Substring(inID.Length + 1);
 				}
 				return "";
 			}
@@ -1452,7 +1452,10 @@ RegexTool.prev_options = PrefTool.GetDefinedString("search_implicit_options");
 						}
 					}
 				}
-				catch { }
+				catch (Exception e)
+				{
+					FileTool.RecordAndDispError(e);
+				}
 			}
 		}
 
