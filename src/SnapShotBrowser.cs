@@ -27,6 +27,7 @@ namespace iCBM3 {
     private double scale;
     private int delay, timeout;
     private CancellationTokenSource cts;
+    private int abortCount;
 
     public SnapShotBrowser() {
     }
@@ -90,26 +91,39 @@ namespace iCBM3 {
       e.Handled = true;
     }
     private async void CaptureAsync() {
+      int gen = abortCount;
+      string path = nowData.path;
       await Task.Delay(delay);
-      using (MemoryStream sourceStream = new MemoryStream()) {
-        // Captures the visible area at the control size, scales it and re-encodes it as JPEG into
-        // nowData.path, overwriting any existing file.
-        await CoreWebView2.CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat.Jpeg, sourceStream);
-        sourceStream.Position = 0;
-        BitmapDecoder decoder = BitmapDecoder.Create(sourceStream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
-        TransformedBitmap resize = new TransformedBitmap(decoder.Frames[0], new ScaleTransform(scale, scale));
-        BitmapEncoder encoder = new JpegBitmapEncoder();
-        encoder.Frames.Add(BitmapFrame.Create(resize));
-        using (FileStream fs = new FileStream(nowData.path, FileMode.Create))
-          encoder.Save(fs);
+      if (gen != abortCount) return;
+      try {
+        using (MemoryStream sourceStream = new MemoryStream()) {
+          // Captures the visible area at the control size, scales it and re-encodes it as JPEG into
+          // the path of the item it started for, overwriting any existing file.
+          await CoreWebView2.CapturePreviewAsync(CoreWebView2CapturePreviewImageFormat.Jpeg, sourceStream);
+          if (gen != abortCount) return;
+          sourceStream.Position = 0;
+          BitmapDecoder decoder = BitmapDecoder.Create(sourceStream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+          TransformedBitmap resize = new TransformedBitmap(decoder.Frames[0], new ScaleTransform(scale, scale));
+          BitmapEncoder encoder = new JpegBitmapEncoder();
+          encoder.Frames.Add(BitmapFrame.Create(resize));
+          using (FileStream fs = new FileStream(path, FileMode.Create))
+            encoder.Save(fs);
+        }
+      } catch (Exception) {
+        if (gen != abortCount) return;
       }
       // The next item starts only after the file is written, so captures never overlap.
       Dequeue();
     }
     private async void FailureAsync() {
+      int gen = abortCount;
       await Task.Delay(10);
+      if (gen != abortCount) return;
       // A failed load gets a copy of the failure image, overwriting the target.
-      File.Copy(PrefTool.GetUserPath("thumbnails\\Failure.png"), nowData.path, true);
+      try {
+        File.Copy(PrefTool.GetUserPath("thumbnails\\Failure.png"), nowData.path, true);
+      } catch (Exception) {
+      }
       Dequeue();
     }
 
@@ -143,6 +157,7 @@ namespace iCBM3 {
       // IsAbort makes the stopped load's completion be ignored, and clearing the queue keeps any
       // further item from starting.
       IsAbort = true;
+      abortCount++;
       this.Stop();
       IsBusy = false;
       qList.Clear();
