@@ -30,6 +30,7 @@ namespace iCBM3 {
 			if (_stat.Item1) {
 				this.SetHighlight();
 			} else {
+				this.matches = null;
 				this.DispError("ソース取得失敗");
 			}
 			this.DownloadButton.ImageIndex = 2;
@@ -89,6 +90,7 @@ namespace iCBM3 {
 			// stale collection.
 			this.matches = null;
 			this.reverse = false;
+			this.EnableControl(false);
 		}
 
 		//--------------------------------------------------------------------
