@@ -539,7 +539,9 @@ namespace iCBM3 {
 				// Rows are swapped through clones because a ListViewItem that already belongs to a
 				// list cannot be placed at a second position.
 				ListViewItem target = (ListViewItem)lv.Items[index].Clone();
-				lv.Items[index] = (ListViewItem)lv.Items[to].Clone();
+				ListViewItem source = (ListViewItem)lv.Items[to].Clone();
+				if (nowListItem == lv.Items[index]) { nowListItem = target; } else if (nowListItem == lv.Items[to]) { nowListItem = source; }
+				lv.Items[index] = source;
 				lv.Items[to] = target;
 				lv.Items[to].Selected = true;
 				if (index == from) { lv.Items[to].EnsureVisible(); }
