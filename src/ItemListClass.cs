@@ -303,6 +303,7 @@ namespace iCBM3
 							// bitmap; if the image cannot start, the drag is refused with an
 							// error.
 							if (DragTool.ImageList_BeginDrag(DragTool.DragImageList.Handle, 0, p.X - r.X, p.Y - r.Y)) {
+								b.Dispose();
 								this.DoDragDrop( this.SelectedNodes,effect );
 								DragTool.ImageList_EndDrag();
 								return;
