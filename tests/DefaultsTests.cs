@@ -79,5 +79,18 @@ namespace iCBM3.Tests
 			Assert.True(SearchTool.engines.Count >= 2);
 			Assert.All(SearchTool.engines, e => Assert.Contains("%s", e.url));
 			}
+
+		// The preferences' defines -> PrefTool.SetDefinesDictionary: a key with no value takes
+		// nothing from the next line, a key set twice keeps its last value instead of ending the
+		// start, and a key that is not set gives no path.
+		[Fact]
+		public void DefinesAreReadLineByLine()
+			{
+			TestStart.Fresh();
+			PrefTool.SetDefinesDictionary("empty =\nname = one\nname = two");
+			Assert.Equal("", PrefTool.GetDefinedString("empty"));
+			Assert.Equal("two", PrefTool.GetDefinedString("name"));
+			Assert.Equal("", PrefTool.GetDefinedPath("missing"));
+			}
 		}
 	}

@@ -65,5 +65,13 @@ namespace iCBM3.Tests
 			Assert.Equal(0, cloud.minCount);
 			Assert.Equal(2, cloud.maxCount);
 		}
+
+		// The tags of an item, as the tag cloud and the info panel read them: an empty entry
+		// between two separators is skipped.
+		[Fact]
+		public void EmptyTagBetweenSeparatorsIsSkipped()
+		{
+			Assert.Equal(new[] { "js", "web" }, Macros.GetTags(Macros.MacroTemplate(MacroKey.tags, "JS;;web")));
+		}
 	}
 }
