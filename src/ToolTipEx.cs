@@ -163,6 +163,7 @@ namespace iCBM3
 		public Font Font {
 			get { return nFont; }
 			set {
+				if (bFont != nFont) bFont.Dispose();
 				nFont = value;
 				bFont = new Font(nFont, FontStyle.Bold);
 			}
