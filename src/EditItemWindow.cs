@@ -274,7 +274,7 @@ namespace iCBM3 {
         private void CreateTargetTree(FavNode inTarget) {
             tv.AfterSelect += TargetTreeAfterSelect;
             tv.ImageList = ImageList32.IconList;
-            tv.SelectedImageIndex = 35;
+            tv.SelectedImageIndex = (int)IconType.Select;
 
             target = inTarget;
             // A target that cannot take new entries falls back to the scrap node as the

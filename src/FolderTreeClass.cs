@@ -72,7 +72,7 @@ namespace iCBM3
 			this.tracker = new DragTreeNodeTracker(this);
 			this.dragMenu = MenuTool.NewDragMenu(new System.EventHandler(OnDragMenuClick));
 			this.dragMenu.Closed += new ToolStripDropDownClosedEventHandler(OnDragMenuClosed);
-			this.SelectedImageIndex = 35;
+			this.SelectedImageIndex = (int)IconType.Select;
 			this.ContextMenuStrip = new ContextMenuStrip();
 			this.Tag = DropType.link;
 		}

@@ -17,7 +17,7 @@ namespace iCBM3 {
 				this.mEdit.Comment, MacroKey.check, SubKey.encode, null
 			);
 			this.Text = $"{this.mEdit.Title} [{_url}]";
-			this.DownloadButton.ImageIndex = 36;
+			this.DownloadButton.ImageIndex = (int)IconType.Stop;
 			this.DownloadButton.ToolTipText = STOP_MSG;
 			// Busy state disables editing commands until the await returns.
 			this.EnableControl(true);
@@ -33,7 +33,7 @@ namespace iCBM3 {
 				this.matches = null;
 				this.DispError("ソース取得失敗");
 			}
-			this.DownloadButton.ImageIndex = 2;
+			this.DownloadButton.ImageIndex = (int)IconType.Connect;
 			this.DownloadButton.ToolTipText = START_MSG;
 			this.EnableControl(false);
 			this.azc.Focus();
