@@ -1750,10 +1750,9 @@ namespace iCBM3
 	        }
 	        PrefTool.pane_layout = i;
 	        if (CommandBar1.LayoutMenuItems != null) {
-	            // Layout commands are assumed to sit at enum values 9 to 12, so layout index 2
-	            // maps to value 11; if the CommandType enum is reordered, the check marks in the
-	            // layout menu stop matching the active layout.
-	            CommandType selected = (CommandType)i + 9;
+	            // The four layout commands follow one another from ChangeLayout0, so layout index 2
+	            // is ChangeLayout2.
+	            CommandType selected = CommandType.ChangeLayout0 + i;
 	            foreach (ToolStripMenuItem item in CommandBar1.LayoutMenuItems)
 	                item.Checked = ((CommandType)item.Tag == selected);
 	        }
