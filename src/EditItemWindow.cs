@@ -100,6 +100,7 @@ namespace iCBM3 {
                 break;
             case FavType.Memo:
             case FavType.Seperator:
+                ic1.Items.Add(NewImageComboItem(inType));
                 break;
             }
             ic1.SelectedIndex = 0;
@@ -273,7 +274,7 @@ namespace iCBM3 {
         private void CreateTargetTree(FavNode inTarget) {
             tv.AfterSelect += TargetTreeAfterSelect;
             tv.ImageList = ImageList32.IconList;
-            tv.SelectedImageIndex = 35;
+            tv.SelectedImageIndex = (int)IconType.Select;
 
             target = inTarget;
             // A target that cannot take new entries falls back to the scrap node as the
@@ -508,6 +509,7 @@ namespace iCBM3 {
 
         private void OnMacroClick(object sender, EventArgs e) {
             ContextMenuStrip menu = new ContextMenuStrip();
+            menu.Closed += (s, ev) => BeginInvoke(new Action(menu.Dispose));
             MenuTool.SetupMacroMenu(menu.Items, SelectedFavType, this);
             menu.Show(lb, new Point(lb.Width, 0));
         }
