@@ -110,7 +110,6 @@ namespace iCBM3 {
                         // The three fonts are derived from one base font so that the read states
                         // differ only in style. They are null until this method runs.
                         Font oldN = nFont, oldB = bFont, oldI = iFont;
-                        Font oldT = oldN != null ? tooltip.Font : null;
                         nFont = new Font(AppearanceTool.GetFontName(AppearanceTool.status_font_name), AppearanceTool.GetFontSize(AppearanceTool.status_font_size));
                         bFont = new Font(nFont, FontStyle.Bold);
                         iFont = new Font(nFont, FontStyle.Bold | FontStyle.Italic);
@@ -126,9 +125,6 @@ namespace iCBM3 {
                                 oldN.Dispose();
                                 oldB.Dispose();
                                 oldI.Dispose();
-                                if(oldT != null) {
-                                        oldT.Dispose();
-                                }
                         }
                 }
 

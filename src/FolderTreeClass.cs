@@ -81,9 +81,7 @@ namespace iCBM3
 			this.BackColor = AppearanceTool.tree_bg1;
 			this.ForeColor = AppearanceTool.item_normal;
 			this.Font = AppearanceTool.GetFont(null);
-			Font oldTip = this.tooltip.Font;
 			this.tooltip.Font = new Font(AppearanceTool.GetFontName(AppearanceTool.tooltip_font_name), AppearanceTool.GetFontSize(AppearanceTool.tooltip_font_size));
-			if (oldTip != Control.DefaultFont) oldTip.Dispose();
 			if (PrefTool.Root != null) {
 				foreach (FavNode n in PrefTool.Root.child) {
 					SetupAppearance(n);

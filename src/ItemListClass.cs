@@ -139,9 +139,7 @@ namespace iCBM3
 			GridLines	= AppearanceTool.list_grid;
 			this.ForeColor	= AppearanceTool.item_normal;
 			this.Font			= AppearanceTool.GetFont( null );
-			Font	oldTip	= tooltip.Font;
 			tooltip.Font		= new Font(AppearanceTool.GetFontName( AppearanceTool.tooltip_font_name ), AppearanceTool.GetFontSize( AppearanceTool.tooltip_font_size ));
-			if (oldTip != Control.DefaultFont) oldTip.Dispose();
 
 			if (nowNode != null) {
 				this.BackColor	= (nowNode.type == FavType.Unknown ? AppearanceTool.list_bg2 : AppearanceTool.list_bg1 );

@@ -163,7 +163,10 @@ namespace iCBM3
 		public Font Font {
 			get { return nFont; }
 			set {
+				// The fonts handed in become the tooltip's own; the ones they replace are
+				// disposed, except the shared default font it starts with.
 				if (bFont != nFont) bFont.Dispose();
+				if (nFont != Control.DefaultFont) nFont.Dispose();
 				nFont = value;
 				bFont = new Font(nFont, FontStyle.Bold);
 			}
