@@ -380,6 +380,7 @@ namespace iCBM3
             {
                 if (IsWebMode)
                 {
+                    SetKeyword(inKey);
                     return Search(-1);
                 }
                 return Search(new SearchParameter(MethodObject, inKey), record);

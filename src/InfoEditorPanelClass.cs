@@ -689,7 +689,7 @@ namespace iCBM3
 		/// </summary>
 		private void ResetFind()
 		{
-			azc.Document.WatchPatterns.Get(30).Pattern = new Regex(String.Empty);
+			azc.Document.WatchPatterns.Register(new WatchPattern(30, new Regex(String.Empty)));
 			azc.Refresh();
 			prev_search = "";
 		}

@@ -62,6 +62,46 @@ namespace iCBM3.Tests
 				}
 			}
 
+		// Ctrl+F3 clears the search highlight, also before any find has set one.
+		[Fact]
+		public void EditorResetFindClearsTheHighlight()
+			{
+			AppearanceTool.Setup();
+			ImageList32.Setup(DefaultsTests.LoadIconList());
+			using (InfoEditorPanelClass panel = new InfoEditorPanelClass())
+				{
+				panel.SetAutoFocus += (b) => { };
+				panel.Display(EditorInputs.Config, "ab ab");
+				AzukiControl azc = (AzukiControl)Private(panel, "azc");
+				MethodInfo reset = panel.GetType().GetMethod("ResetFind", BindingFlags.NonPublic | BindingFlags.Instance);
+				reset.Invoke(panel, null);
+				((ToolStripImageCombo)Private(panel, "SearchBox")).Text = "ab";
+				panel.GetType().GetMethod("Find", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { false });
+				Assert.True(azc.Document.IsMarked(3, 30));
+				reset.Invoke(panel, null);
+				Assert.False(azc.Document.IsMarked(3, 30));
+				}
+			}
+
+		// A search handed to the search bar with no method of its own, while a web engine is the
+		// bar's method, searches the given keyword.
+		[Fact]
+		public void SearchBarWebSearchTakesTheGivenKeyword()
+			{
+			ImageList32.Setup(DefaultsTests.LoadIconList());
+			File.Copy(PrefTool.GetDefaultPath("Menu_Search.XML"), PrefTool.GetUserPath("Menu_Search.XML"));
+			using (SearchBarClass bar = new SearchBarClass())
+				{
+				string url = null;
+				bar.DisplayBrowserPanel += (image, u) => url = u;
+				bar.SetAutoFocus += (b) => { };
+				bar.Setup();
+				bar.MethodButton.DropDownItems.OfType<System.Windows.Forms.ToolStripMenuItem>().First(i => "Google".Equals(i.Tag)).PerformClick();
+				Assert.True(bar.Search(null, "iCBM"));
+				Assert.Equal("https://www.google.com/search?q=iCBM", url);
+				}
+			}
+
 		// The search bar's "here" stands for the last selected folder after "where", "where hit",
 		// "where flat" and "where top" alike.
 		[Fact]

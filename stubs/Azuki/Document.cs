@@ -189,18 +189,11 @@ namespace Sgry.Azuki {
 
 	public class WatchPattern {
 		internal readonly int MarkingID;
-		Regex pattern;
-		internal Document Owner;
+		internal readonly Regex Pattern;
 
 		public WatchPattern(int markingID, Regex pattern) {
 			MarkingID = markingID;
-			this.pattern = pattern;
-		}
-
-		/// <summary>A new pattern re-marks the owner's text at once.</summary>
-		public Regex Pattern {
-			get { return pattern; }
-			set { pattern = value; Owner?.WatchPatterns.Rescan(); }
+			Pattern = pattern;
 		}
 	}
 
@@ -212,7 +205,6 @@ namespace Sgry.Azuki {
 		internal WatchPatternSet(Document owner) { this.owner = owner; }
 
 		public void Register(WatchPattern pattern) {
-			pattern.Owner = owner;
 			patterns[pattern.MarkingID] = pattern;
 			Rescan();
 		}
@@ -223,12 +215,10 @@ namespace Sgry.Azuki {
 			owner.OnMarksChanged();
 		}
 
-		/// <summary>The pattern of the id; an id with none gets an empty one (the editor panel
-		/// clears the search highlight through it before any search).</summary>
+		/// <summary>The pattern of the id, or null when none is registered.</summary>
 		public WatchPattern Get(int markingID) {
 			WatchPattern p;
-			if (!patterns.TryGetValue(markingID, out p))
-				Register(p = new WatchPattern(markingID, null));
+			patterns.TryGetValue(markingID, out p);
 			return p;
 		}
 
