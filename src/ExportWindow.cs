@@ -454,9 +454,14 @@ namespace iCBM3
                     switch ((ExportType)nc5.SelectedIndex) {
                         case ExportType.IExplorer:
                             // The Internet Explorer export writes into a directory, so a missing
-                            // one is created first.
+                            // one is created first. One that cannot be created makes SaveIE fail
+                            // and log the path, inside the error scope.
                             if (!Directory.Exists(ed.Text)) {
-                                Directory.CreateDirectory(ed.Text);
+                                try {
+                                    Directory.CreateDirectory(ed.Text);
+                                }
+                                catch (Exception) {
+                                }
                             }
                             exception = FavWriter.SaveIE(ed.Text, parm);
                             break;

@@ -1732,7 +1732,7 @@ namespace iCBM3 {
 				if (jPath.Length > 0) jPath = PrefTool.GetDefinedPath(jPath);
 				if (jPath.Length == 0) {
 					FavWriter.LockStoreError(bmType,inPath);
-					return false;
+					return true;
 				}
 				JsonData root=JsonTool.LoadObject(jPath);
 				if (root!=null) {

@@ -24,6 +24,41 @@ namespace iCBM3.Tests
 			var result = FavReader.LoadFav(null).Result;
 			Assert.Equal(0, result.Item3);
 			Assert.Equal(2, bf.node.child.Count);
+			// With no template defined the export fails and writes nothing.
+			PrefTool.defines_dic.Remove("export_template_chrome");
+			FavWriter.Setup();
+			FavWriter.StartStoreError();
+			Assert.True(FavWriter.SaveChrome(path + "2", new FavNode(FavType.Folder, "export"), false));
+			FavWriter.EndStoreError(false);
+			Assert.False(File.Exists(path + "2"));
+			}
+
+		// An Internet Explorer export to a folder that cannot be made ends with the error shown in
+		// the export window.
+		[Fact]
+		public void ExportToAFolderThatCannotBeMadeShowsTheError()
+			{
+			TestStart.Fresh();
+			AppearanceTool.Setup();
+			ImageList32.Setup(DefaultsTests.LoadIconList());
+			FavWriter.Setup();
+			PrefTool.Root = new FavNode();
+			FavNode folder = PrefTool.Root.AddFolder("export");
+			string file = Path.Combine(TestStart.TempDir(), "file");
+			File.WriteAllText(file, "");
+			using (ExportWindow window = new ExportWindow(new FavNode[] { folder }))
+				{
+				// The first format is Internet Explorer.
+				window.nc5.SelectedIndex = 0;
+				Control(window, "ed").Text = Path.Combine(file, "Favorites");
+				typeof(ExportWindow).GetMethod("OnGoButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { Control(window, "btn1"), System.EventArgs.Empty });
+				Assert.Equal("例外エラー発生（詳細はエラーログを参照）", Control(window, "l6").Text);
+				}
+			}
+
+		static System.Windows.Forms.Control Control(object owner, string name)
+			{
+			return (System.Windows.Forms.Control)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 			}
 
 		// Opera 25 and Sleipnir 3 files exported from the shipped templates are read back with the
