@@ -223,7 +223,6 @@ namespace iCBM3
 				}
 				if (!node.EnableMove) {
 					result	= DragDropEffects.Copy;
-					break;
 				}
 			}
 			return result;

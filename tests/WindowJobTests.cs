@@ -56,6 +56,21 @@ namespace iCBM3.Tests
 			Assert.NotEqual(xml.fg_text.ToArgb(), fore.ToArgb());
 		}
 
+		// A drag of list or tree nodes holding a bookmark node is cancelled, also after a node that
+		// cannot move.
+		[Fact]
+		public void DragHoldingABookmarkNodeIsCancelled()
+		{
+			using (ItemListClass list = new ItemListClass())
+			{
+				string err = null;
+				list.DispError += (m) => err = m;
+				FavNode[] nodes = { new FavNode(FavType.Folder, "fixed"), new FavNode(FavType.Bookmark, "bookmark") };
+				Assert.Equal(DragDropEffects.None, list.BeforeDragDrop(MouseButtons.Left, nodes));
+				Assert.NotNull(err);
+			}
+		}
+
 		// MenuTool's context menu items (tree, list, editor): a shortcut key acts only while the
 		// control holding the menu has the focus, else the key goes on to the focused control.
 		[Fact]
