@@ -50,15 +50,10 @@ namespace iCBM3.Tests
 				{
 				// The first format is Internet Explorer.
 				window.nc5.SelectedIndex = 0;
-				Control(window, "ed").Text = Path.Combine(file, "Favorites");
-				typeof(ExportWindow).GetMethod("OnGoButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { Control(window, "btn1"), System.EventArgs.Empty });
-				Assert.Equal("例外エラー発生（詳細はエラーログを参照）", Control(window, "l6").Text);
+				((System.Windows.Forms.TextBox)TestStart.Private(window, "ed")).Text = Path.Combine(file, "Favorites");
+				typeof(ExportWindow).GetMethod("OnGoButtonClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(window, new object[] { TestStart.Private(window, "btn1"), System.EventArgs.Empty });
+				Assert.Equal("例外エラー発生（詳細はエラーログを参照）", ((System.Windows.Forms.Label)TestStart.Private(window, "l6")).Text);
 				}
-			}
-
-		static System.Windows.Forms.Control Control(object owner, string name)
-			{
-			return (System.Windows.Forms.Control)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 			}
 
 		// Opera 25 and Sleipnir 3 files exported from the shipped templates are read back with the

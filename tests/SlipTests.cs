@@ -52,9 +52,9 @@ namespace iCBM3.Tests
 				panel.DispError += (m) => err = m;
 				panel.SetAutoFocus += (b) => { };
 				panel.Display(EditorInputs.Config, "ab ab");
-				AzukiControl azc = (AzukiControl)Private(panel, "azc");
+				AzukiControl azc = (AzukiControl)TestStart.Private(panel, "azc");
 				azc.Document.SetSelection(5, 5);
-				((ToolStripImageCombo)Private(panel, "SearchBox")).Text = "ab";
+				((ToolStripImageCombo)TestStart.Private(panel, "SearchBox")).Text = "ab";
 				panel.GetType().GetMethod("FindPrev", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, null);
 				Assert.Null(err);
 				azc.Document.GetSelection(out int begin, out int end);
@@ -72,10 +72,10 @@ namespace iCBM3.Tests
 				{
 				panel.SetAutoFocus += (b) => { };
 				panel.Display(EditorInputs.Config, "ab ab");
-				AzukiControl azc = (AzukiControl)Private(panel, "azc");
+				AzukiControl azc = (AzukiControl)TestStart.Private(panel, "azc");
 				MethodInfo reset = panel.GetType().GetMethod("ResetFind", BindingFlags.NonPublic | BindingFlags.Instance);
 				reset.Invoke(panel, null);
-				((ToolStripImageCombo)Private(panel, "SearchBox")).Text = "ab";
+				((ToolStripImageCombo)TestStart.Private(panel, "SearchBox")).Text = "ab";
 				panel.GetType().GetMethod("Find", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(panel, new object[] { false });
 				Assert.True(azc.Document.IsMarked(3, 30));
 				reset.Invoke(panel, null);
@@ -141,11 +141,6 @@ namespace iCBM3.Tests
 			FavNode found = SearchTool.Start(new SearchParameter(CommandType.RecentVisitItems));
 			Assert.True(found != null, err);
 			Assert.Equal(new[] { "Item Uno" }, found.child.Select(n => n.title));
-			}
-
-		static object Private(object owner, string name)
-			{
-			return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
 			}
 		}
 	}

@@ -42,6 +42,12 @@ namespace iCBM3.Tests
 			return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "icbm3-test-" + Guid.NewGuid().ToString("N"))).FullName;
 			}
 
+		// A private field of a window or panel, such as one of its controls.
+		public static object Private(object owner, string name)
+			{
+			return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+			}
+
 		static void SetFolder(string name, string path)
 			{
 			typeof(PrefTool).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, path);
